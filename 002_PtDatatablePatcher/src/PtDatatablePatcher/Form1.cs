@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace PtDatatablePatcher
+{
+    public partial class Form1 : Form
+    {
+        public Form1()
+        {
+            InitializeComponent();
+        }
+        string currentProject = "";
+
+        DatabaseRW.DatabaseXML databaseHandler = new DatabaseRW.DatabaseXML();
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            // Paths come back relative to the working directory, so the tool only finds projects
+            // when started from the folder that holds "Projects".
+            string[] directories = System.IO.Directory.GetDirectories("Projects");
+            char[] splitters = { (char)('\\') };
+            for (int i = 0; i < directories.Count(); i++)
+            {
+                // Splitting on backslash gives "Projects" then the project folder name; a path
+                // with no backslash yields one part and is skipped.
+                string[] namesplit = directories[i].Split(splitters);
+                if( namesplit.Count()>1)
+                    comboBox1.Items.Add(namesplit[1]);
+            }
+        }
+
+        private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // Stays empty until a project is picked; GetFiles on an empty path then throws before
+            // any patch runs.
+            currentProject = "Projects\\" + comboBox1.Text+ "\\Database";
+        }
+
+        private void button1_Click(object sender, EventArgs e)
+        {
+            char[] splitters = { (char)(';') };
+
+           
+            List<string> excludes = new List<string>();
+            string[] allfiles = System.IO.Directory.GetFiles(currentProject, "*.xml");
+            // Patterns are plain substrings separated by ';'; empty entries are dropped so a
+            // trailing ';' does not exclude every file.
+            string[] excludePatterns = textBox1.Text.Split(splitters,StringSplitOptions.RemoveEmptyEntries);
+            excludes.Clear();
+
+            //filter files using exclude pattern list
+            for (int i = 0; i < allfiles.Count(); i++)
+            {
+
+                bool Alow = true;
+                for (int j = 0; j < excludePatterns.Count(); j++)
+                {
+                    // The match is case-sensitive and runs against the whole path, so a pattern
+                    // can also hit a folder name such as "Database".
+                    if (allfiles[i].Contains(excludePatterns[j]))
+                        Alow = false;
+                }
+                if(Alow)
+                {
+                    char[] splitters3 = { (char)('.') };
+                    // Everything from the first '.' on is cut off, giving the table path without
+                    // ".xml"; a dot anywhere earlier in the path truncates it too.
+                    string[] namesplit = allfiles[i].Split(splitters3);
+
+                    // Despite its name this list holds the files that are kept, not the excluded
+                    // ones.
+                    excludes.Add(namesplit[0]);
+                }
+            }
+
+            //aplly patches to all of them
+            for (int k = 0; k < excludes.Count; k++ )
+            {
+                string[] lines = richTextBox1.Lines;
+                char[] splittersW = { (char)(' ') };
+                char[] splittersE = { (char)('=') };
+
+                for (int i = 0; i < lines.Count(); i++)
+                {
+                    // Words are split on single spaces only, so a value in "field=value" cannot
+                    // contain a space.
+                    string[] words = lines[i].Split(splittersW, StringSplitOptions.RemoveEmptyEntries);
+
+                    // Lines with fewer than two words, including the empty and help lines, are
+                    // ignored.
+                    if (words.Count() > 1)
+                    {
+                        string tag = words[0];
+
+                        switch (tag)
+                        {
+                            case "ADD":
+                                if (words.Count() > 2)
+                                {
+                                    string[] datapair = words[2].Split(splittersE, StringSplitOptions.RemoveEmptyEntries);
+
+                                    // Only "before=row" is understood as a third word; any other
+                                    // key makes ADD do nothing at all.
+                                    if (datapair[0].CompareTo("before") == 0)
+                                    {
+                                        // A row name with a '.' would be split again inside the
+                                        // handler and address the wrong row.
+                                        databaseHandler.InsertRecord(excludes[k] + "." + words[1],datapair[1]);
+                                    }
+                                }
+                                else
+                                {
+                                    databaseHandler.AddRecord(excludes[k] + "." + words[1]);
+                                }
+
+                                break;
+
+                            case "DELETE":
+                                databaseHandler.DeleteRecord(excludes[k] + "." + words[1]);
+                                break;
+
+                            case "SET":
+                                for (int j = 2; j < words.Count(); j++)
+                                {
+                                    string[] datapair = words[j].Split(splittersE, StringSplitOptions.RemoveEmptyEntries);
+
+                                    // A pair like "field=" loses its value to RemoveEmptyEntries,
+                                    // so datapair[1] throws; SetString writes every value as a
+                                    // string whatever the column type.
+                                    databaseHandler.SetString(excludes[k] + "." + words[1] + "." + datapair[0], datapair[1]);
+                                }
+
+                                break;
+                        }
+                    }
+                }
+            }
+        }
+    }
+}
