@@ -20,11 +20,11 @@ namespace PtDatatablePatcher
             // Paths come back relative to the working directory, so the tool only finds projects
             // when started from the folder that holds "Projects".
             string[] directories = System.IO.Directory.GetDirectories("Projects");
-            char[] splitters = { (char)('\\') };
+            char[] splitters = { (char)('\\'), System.IO.Path.DirectorySeparatorChar };
             for (int i = 0; i < directories.Count(); i++)
             {
-                // Splitting on backslash gives "Projects" then the project folder name; a path
-                // with no backslash yields one part and is skipped.
+                // Splitting on the folder separator gives "Projects" then the project folder name;
+                // a path with no separator yields one part and is skipped.
                 string[] namesplit = directories[i].Split(splitters);
                 if( namesplit.Count()>1)
                     comboBox1.Items.Add(namesplit[1]);
@@ -35,7 +35,7 @@ namespace PtDatatablePatcher
         {
             // Stays empty until a project is picked; GetFiles on an empty path then throws before
             // any patch runs.
-            currentProject = "Projects\\" + comboBox1.Text+ "\\Database";
+            currentProject = System.IO.Path.Combine("Projects", comboBox1.Text, "Database");
         }
 
         private void button1_Click(object sender, EventArgs e)
