@@ -818,7 +818,7 @@ namespace Pt2DClasses
                }
                else
                {
-                  pictureme.miniBitmap = Resource1.KameraIcon; 
+                  pictureme.miniBitmap = Resources.KameraIcon; 
                }
               pictureList.Add(pictureme);
                cont = listPictureManager.Next();

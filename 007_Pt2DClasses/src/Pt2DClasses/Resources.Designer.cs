@@ -33,5 +33,12 @@ namespace Pt2DClasses
         resourceCulture = value;
       }
     }
+    
+    internal static global::System.Drawing.Bitmap KameraIcon {
+      get {
+        object obj = ResourceManager.GetObject("KameraIcon", resourceCulture);
+        return ((global::System.Drawing.Bitmap)(obj));
+      }
+    }
   }
 }

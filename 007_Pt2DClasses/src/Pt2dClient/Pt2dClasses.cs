@@ -368,6 +368,19 @@ namespace Pt2dClient
     }
 
     /// <summary>
+    /// Filled by the engine's GetCurrentPictureInfo: the size in pixels, incY the bytes per row, and
+    /// data the engine's 32-bit pixels, which stay the engine's.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct InfoCurrentPicture
+    {
+        public int sizeX;
+        public int sizeY;
+        public int incY;
+        public System.IntPtr data;
+    }
+
+    /// <summary>
     /// Holds a managed Bitmap, so it is not suitable for interop; whoever owns it disposes
     /// miniBitmap.
     /// </summary>

@@ -362,9 +362,9 @@ namespace Pt2dClient
       // SetMode before that throws a NullReferenceException.
       if (lizenzType.CompareTo("TE") != 0)
       {
-        // Any mode other than read blocks overlay mouse events until an application mode message
+        // Any mode other than setup blocks overlay mouse events until an application mode message
         // with parameter zero arrives.
-        if (mode != PtRunMode.PT_RUN_MODE_READ)
+        if (mode != PtRunMode.PT_RUN_MODE_SETUP)
         {
           blockMouseEvents = true;
         }
