@@ -563,7 +563,7 @@ namespace Pt2DClasses
                            {
                               httpServer = new PtHttpServer(serverPort);
                               httpServer.HttpAction += new HttpActionEventHandler(ActionFromHttpServer);
-                              httpServer.SetServerHomeDir(this.WorkPath + @"\Projects\" + this.ProjectName + @"\Site");
+                              httpServer.SetServerHomeDir(System.IO.Path.Combine(this.WorkPath, "Projects", this.ProjectName, "Site"));
                            }
                            
                         }

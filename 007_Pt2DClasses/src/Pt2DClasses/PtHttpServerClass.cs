@@ -227,7 +227,7 @@ namespace Pt2DClasses
 						string index = "";
 						try
 						{
-								StreamReader sr = new StreamReader(serverHomeDir + @"\index.html", Encoding.UTF8);
+								StreamReader sr = new StreamReader(Path.Combine(serverHomeDir, "index.html"), Encoding.UTF8);
 								index = sr.ReadToEnd();
 								sr.Close();
 						}
@@ -254,7 +254,7 @@ namespace Pt2DClasses
 						string worker = "";
 						try
 						{
-								StreamReader sr = new StreamReader(serverHomeDir + @"\worker.js", Encoding.UTF8);
+								StreamReader sr = new StreamReader(Path.Combine(serverHomeDir, "worker.js"), Encoding.UTF8);
 								worker = sr.ReadToEnd();
 								sr.Close();
 						}
@@ -297,7 +297,7 @@ namespace Pt2DClasses
 				{
 						Bitmap b = null;
 						try {
-								b = new Bitmap(serverHomeDir +  request.Url.LocalPath.Replace('/', '\\'));
+								b = new Bitmap(serverHomeDir +  request.Url.LocalPath.Replace('/', Path.DirectorySeparatorChar));
 						}
 						catch (Exception ep) { b = new Bitmap(10, 10); }
 						if (b != null)
