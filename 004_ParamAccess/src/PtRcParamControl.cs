@@ -35,6 +35,43 @@ namespace ParamAccess
 
         // ================================================= public
 
+        /// <summary>
+        /// Attaches to the engine's shared run control, the one a Pt2DForm with MultiInstance false
+        /// starts, so the tables are those of the items that engine holds.
+        /// </summary>
+        public unsafe PtRcParamControl()
+        {
+            this.runControl = PtRcNative.PtRc_AttachRunControl();
+            this.currentName = "";
+        }
+
+        /// <summary>The index of the selected item's row with this label, or -1.</summary>
+        public virtual int IndexFromLabel(string label)
+        {
+            for (int i = 0; i < this.maxTableEntries; i++)
+            {
+                if (GetScreenInfo(i).Label == label)
+                    return i;
+            }
+            return -1;
+        }
+
+        /// <summary>The engine's information text for a term, e.g. the value of a variable.</summary>
+        public virtual unsafe string TermToInfo(string term, int parse, int indexCount, int drawData)
+        {
+            string info = "";
+            if (this.runControl != null)
+            {
+                IntPtr ansiTerm = Marshal.StringToHGlobalAnsi(term);
+                IntPtr buffer = Marshal.AllocHGlobal(512);
+                PtRcNative.TermToInfo(this.runControl, (sbyte*)ansiTerm, parse, (sbyte*)buffer, 512, indexCount, drawData);
+                info = Marshal.PtrToStringAnsi(buffer);
+                Marshal.FreeHGlobal(buffer);
+                Marshal.FreeHGlobal(ansiTerm);
+            }
+            return info;
+        }
+
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual unsafe bool SelectItem(string name)
         {
