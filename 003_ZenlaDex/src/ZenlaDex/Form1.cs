@@ -31,9 +31,9 @@ namespace ZenlaDex
         {
             pInfo.Load();
 
-            pt2DForm1.WorkPath = @"c:\work_v\cronos_15_x86";
-            pt2DForm2.WorkPath = @"c:\work_v\cronos_15_x86";
-            pt2DForm3.WorkPath = @"c:\work_v\cronos_15_x86";
+            pt2DForm1.WorkPath = pInfo.persistInfo.workPath;
+            pt2DForm2.WorkPath = pInfo.persistInfo.workPath;
+            pt2DForm3.WorkPath = pInfo.persistInfo.workPath;
             timer1.Interval = 1000;
             timer1.Enabled = true;
         }
@@ -227,7 +227,7 @@ namespace ZenlaDex
             pt2DForm1.RunControl.SetShrink(1);
             // The station goes into continuous measurement once it is ready. Only after this is
             // initDone set, which enables the right-click single measurement.
-            pt2DForm1.RunControl.SetMode(Pt2dClient.PtRunMode.RunContin);
+            pt2DForm1.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE);
 
             initDone_1 = true;
             // This moves initStep to an even value, which lets the timer start the next station.
@@ -237,38 +237,31 @@ namespace ZenlaDex
         // event handler that is invoked when something application-specific happens
         private void form1_pt2DApplEvent_1(object sender, ApplicationInfoEventArgs e)
         {
-            Pt2dClient.PtRunMode mode = Pt2dClient.PtRunMode.Calibrate;
+            Pt2dClient.PtRunMode mode = Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP;
             switch (e.Typ)
             {
-                case Pt2dClient.PtMsgTyp.cChangeMode: // a change mode message has been send (from us or another participant)
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_MODE: // a change mode message has been send (from us or another participant)
                     mode = (Pt2dClient.PtRunMode)e.Parameter;
                     switch (mode)
                     {
-                        // A switch into Calibrate mode moves the right-click sequence on by one
+                        // A switch into setup mode moves the right-click sequence on by one
                         // step. See ActionAfterMeasurement_1.
-                        case Pt2dClient.PtRunMode.Calibrate: ActionAfterMeasurement_1(); break;
-                        case Pt2dClient.PtRunMode.RunContin: break;
-                        case Pt2dClient.PtRunMode.RunSingle: break; ;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP: ActionAfterMeasurement_1(); break;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE: break;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break; ;
                     }
                     break;
-                case Pt2dClient.PtMsgTyp.cChangeParam: break;
-                case Pt2dClient.PtMsgTyp.cChangeApplWinSize:
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_WIN_SIZE:
                     switch ((Pt2dClient.PtApplWinSize)e.Parameter)
                     {
-                        case Pt2dClient.PtApplWinSize.Normal: this.WindowState = FormWindowState.Normal; break;
-                        case Pt2dClient.PtApplWinSize.Maximized: this.WindowState = FormWindowState.Maximized; break;
-                        case Pt2dClient.PtApplWinSize.Minimized: this.WindowState = FormWindowState.Minimized; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_NORMAL: this.WindowState = FormWindowState.Normal; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_MAXIMIZE: this.WindowState = FormWindowState.Maximized; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_MINIMIZE: this.WindowState = FormWindowState.Minimized; break;
                     }
                     break;
-                case Pt2dClient.PtMsgTyp.cNewSavedFile: break;
-                case Pt2dClient.PtMsgTyp.cSaveImage: break;
-                // Only station 1 closes the screen on a memory-check message. Stations 2 and 3
+                // Only station 1 closes the screen on a quit message. Stations 2 and 3
                 // ignore it.
-                case Pt2dClient.PtMsgTyp.cMemoryCheck: Close(); break;
-                case Pt2dClient.PtMsgTyp.cModified: break;
-                case Pt2dClient.PtMsgTyp.cColorMoni: break;
-                case Pt2dClient.PtMsgTyp.cPlayStop: break;
-                case Pt2dClient.PtMsgTyp.cWriteDatabase: break;
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_QUIT: Close(); break;
             }
         }
 
@@ -399,16 +392,16 @@ namespace ZenlaDex
             {
                 if (ev.Button == MouseButtons.Right)
                 {
-                    // A right click first switches the station to Calibrate. The resulting
-                    // cChangeMode message then drives ActionAfterMeasurement_1.
-                    pt2DForm1.RunControl.SetMode(Pt2dClient.PtRunMode.Calibrate);
+                    // A right click first switches the station to setup mode. The resulting
+                    // PT_MSG_APPL_MODE message then drives ActionAfterMeasurement_1.
+                    pt2DForm1.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP);
                     nextAction_1 = NextAction.SingleMeasurement;
                 }
             }
         }
 
         /// <summary>
-        /// Three steps, each triggered by a Calibrate-mode message. In the first, after the right
+        /// Three steps, each triggered by a setup-mode message. In the first, after the right
         /// click, one measurement is taken. In the next, the station goes back to continuous
         /// running. After that, the sequence is idle again.
         /// </summary>
@@ -422,7 +415,7 @@ namespace ZenlaDex
                     nextAction_1 = NextAction.Run;
                     break;
                 case NextAction.Run:
-                    pt2DForm1.RunControl.SetMode(Pt2dClient.PtRunMode.RunContin);
+                    pt2DForm1.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE);
                     nextAction_1 = NextAction.None;
                     break;
             }
@@ -431,7 +424,7 @@ namespace ZenlaDex
         void InitAfterRuncontrolStarted_2(object sender, AfterInitEventArgs e)
         {
             pt2DForm2.RunControl.SetShrink(1);
-            pt2DForm2.RunControl.SetMode(Pt2dClient.PtRunMode.RunContin);
+            pt2DForm2.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE);
 
             initDone_2 = true;
             initStep++;
@@ -440,34 +433,27 @@ namespace ZenlaDex
         // event handler that is invoked when something application-specific happens
         private void form1_pt2DApplEvent_2(object sender, ApplicationInfoEventArgs e)
         {
-            Pt2dClient.PtRunMode mode = Pt2dClient.PtRunMode.Calibrate;
+            Pt2dClient.PtRunMode mode = Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP;
             switch (e.Typ)
             {
-                case Pt2dClient.PtMsgTyp.cChangeMode: // a change mode message has been send (from us or another participant)
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_MODE: // a change mode message has been send (from us or another participant)
                     mode = (Pt2dClient.PtRunMode)e.Parameter;
                     switch (mode)
                     {
-                        case Pt2dClient.PtRunMode.Calibrate: ActionAfterMeasurement_2(); break;
-                        case Pt2dClient.PtRunMode.RunContin: break;
-                        case Pt2dClient.PtRunMode.RunSingle: break; ;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP: ActionAfterMeasurement_2(); break;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE: break;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break; ;
                     }
                     break;
-                case Pt2dClient.PtMsgTyp.cChangeParam: break;
-                case Pt2dClient.PtMsgTyp.cChangeApplWinSize:
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_WIN_SIZE:
                     switch ((Pt2dClient.PtApplWinSize)e.Parameter)
                     {
-                        case Pt2dClient.PtApplWinSize.Normal: this.WindowState = FormWindowState.Normal; break;
-                        case Pt2dClient.PtApplWinSize.Maximized: this.WindowState = FormWindowState.Maximized; break;
-                        case Pt2dClient.PtApplWinSize.Minimized: this.WindowState = FormWindowState.Minimized; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_NORMAL: this.WindowState = FormWindowState.Normal; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_MAXIMIZE: this.WindowState = FormWindowState.Maximized; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_MINIMIZE: this.WindowState = FormWindowState.Minimized; break;
                     }
                     break;
-                case Pt2dClient.PtMsgTyp.cNewSavedFile: break;
-                case Pt2dClient.PtMsgTyp.cSaveImage: break;
-                case Pt2dClient.PtMsgTyp.cMemoryCheck: break;
-                case Pt2dClient.PtMsgTyp.cModified: break;
-                case Pt2dClient.PtMsgTyp.cColorMoni: break;
-                case Pt2dClient.PtMsgTyp.cPlayStop: break;
-                case Pt2dClient.PtMsgTyp.cWriteDatabase: break;
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_QUIT: break;
             }
         }
 
@@ -582,7 +568,7 @@ namespace ZenlaDex
                 if (ev.Button == MouseButtons.Right)
                 {
                     // This follows the same right-click sequence as station 1, using nextAction_2.
-                    pt2DForm2.RunControl.SetMode(Pt2dClient.PtRunMode.Calibrate);
+                    pt2DForm2.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP);
                     nextAction_2 = NextAction.SingleMeasurement;
                 }
             }
@@ -598,7 +584,7 @@ namespace ZenlaDex
                     nextAction_2 = NextAction.Run;
                     break;
                 case NextAction.Run:
-                    pt2DForm2.RunControl.SetMode(Pt2dClient.PtRunMode.RunContin);
+                    pt2DForm2.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE);
                     nextAction_2 = NextAction.None;
                     break;
             }
@@ -607,7 +593,7 @@ namespace ZenlaDex
         void InitAfterRuncontrolStarted_3(object sender, AfterInitEventArgs e)
         {
             pt2DForm3.RunControl.SetShrink(1);
-            pt2DForm3.RunControl.SetMode(Pt2dClient.PtRunMode.RunContin);
+            pt2DForm3.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE);
 
             initDone_3 = true;
             initStep++;
@@ -616,34 +602,27 @@ namespace ZenlaDex
         // event handler that is invoked when something application-specific happens
         private void form1_pt2DApplEvent_3(object sender, ApplicationInfoEventArgs e)
         {
-            Pt2dClient.PtRunMode mode = Pt2dClient.PtRunMode.Calibrate;
+            Pt2dClient.PtRunMode mode = Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP;
             switch (e.Typ)
             {
-                case Pt2dClient.PtMsgTyp.cChangeMode: // a change mode message has been send (from us or another participant)
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_MODE: // a change mode message has been send (from us or another participant)
                     mode = (Pt2dClient.PtRunMode)e.Parameter;
                     switch (mode)
                     {
-                        case Pt2dClient.PtRunMode.Calibrate: ActionAfterMeasurement_3(); break;
-                        case Pt2dClient.PtRunMode.RunContin: break;
-                        case Pt2dClient.PtRunMode.RunSingle: break; ;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP: ActionAfterMeasurement_3(); break;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE: break;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break; ;
                     }
                     break;
-                case Pt2dClient.PtMsgTyp.cChangeParam: break;
-                case Pt2dClient.PtMsgTyp.cChangeApplWinSize:
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_WIN_SIZE:
                     switch ((Pt2dClient.PtApplWinSize)e.Parameter)
                     {
-                        case Pt2dClient.PtApplWinSize.Normal: this.WindowState = FormWindowState.Normal; break;
-                        case Pt2dClient.PtApplWinSize.Maximized: this.WindowState = FormWindowState.Maximized; break;
-                        case Pt2dClient.PtApplWinSize.Minimized: this.WindowState = FormWindowState.Minimized; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_NORMAL: this.WindowState = FormWindowState.Normal; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_MAXIMIZE: this.WindowState = FormWindowState.Maximized; break;
+                        case Pt2dClient.PtApplWinSize.PT_APPL_WIN_SIZE_MINIMIZE: this.WindowState = FormWindowState.Minimized; break;
                     }
                     break;
-                case Pt2dClient.PtMsgTyp.cNewSavedFile: break;
-                case Pt2dClient.PtMsgTyp.cSaveImage: break;
-                case Pt2dClient.PtMsgTyp.cMemoryCheck: break;
-                case Pt2dClient.PtMsgTyp.cModified: break;
-                case Pt2dClient.PtMsgTyp.cColorMoni: break;
-                case Pt2dClient.PtMsgTyp.cPlayStop: break;
-                case Pt2dClient.PtMsgTyp.cWriteDatabase: break;
+                case Pt2dClient.PtMsgTyp.PT_MSG_APPL_QUIT: break;
             }
         }
 
@@ -758,7 +737,7 @@ namespace ZenlaDex
             {
                 if (ev.Button == MouseButtons.Right)
                 {
-                    pt2DForm3.RunControl.SetMode(Pt2dClient.PtRunMode.Calibrate);
+                    pt2DForm3.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP);
                     nextAction_3 = NextAction.SingleMeasurement;
                 }
             }
@@ -774,7 +753,7 @@ namespace ZenlaDex
                     nextAction_3 = NextAction.Run;
                     break;
                 case NextAction.Run:
-                    pt2DForm3.RunControl.SetMode(Pt2dClient.PtRunMode.RunContin);
+                    pt2DForm3.RunControl.SetMode(Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE);
                     nextAction_3 = NextAction.None;
                     break;
             }

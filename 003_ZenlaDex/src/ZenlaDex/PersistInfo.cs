@@ -12,6 +12,8 @@ namespace ZenlaDex
   [Serializable]
   public class PersistInfo
   {
+    public string      workPath      = @"c:\work_v\cronos_15_x86";
+
     public string      project_1     = "CynerixEinlegen";
     public string      initPpName_1  = "robipos.ptd";
     public string      labelText_1   = "Fügen und ausrichten";

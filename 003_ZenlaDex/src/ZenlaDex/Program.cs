@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+
+namespace ZenlaDex
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // Visual styles must be enabled before any window is created, so this stays first.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            // Blocks until the operator screen closes; the stations run in its event handlers.
+            Application.Run(new Form1());
+        }
+    }
+}
