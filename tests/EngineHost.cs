@@ -34,7 +34,7 @@ namespace Tests
         {
             View.WorkPath = Folder.Path;
             View.ProjectName = "Demo";
-            View.InitialInstructionSetFile = "demo.ptd";
+            View.InitialInstructionSetFile = "Demo.ptd";
             View.ApplicationInfo += (s, e) => Infos.Add(e);
             View.MeasureRdy += (s, e) => Results.Add(e);
             View.AfterInitRuntime += (s, e) => Inits.Add(e.Version);

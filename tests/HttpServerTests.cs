@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Windows.Forms;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -44,7 +46,7 @@ namespace Tests
             using (ServingHost(out prefix))
             {
                 string json = Get(prefix + "?action=grab&format=json");
-                Assert.StartsWith("{\"result\":\"0\",\"ppName\":\"demo.ptd\",\"resultList\":[{\"name\":\"width\",\"text\":\"12.500\",\"comment\":\"mm\",\"param1\":\"2\"", json);
+                Assert.StartsWith("{\"result\":\"0\",\"ppName\":\"Demo.ptd\",\"resultList\":[{\"name\":\"width\",\"text\":\"12.500\",\"comment\":\"mm\",\"param1\":\"2\"", json);
                 Assert.Contains("{\"name\":\"height\",\"text\":\"7.250\"", json);
                 byte[] jpeg = Request(c => c.DownloadDataTaskAsync(prefix + "resultImage.jpg"));
                 Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
@@ -87,6 +89,9 @@ namespace Tests
                 Assert.Contains("<HttpActionResult", xml);
                 Assert.Contains("<Error>0</Error>", xml);
             }
+            // stopping the server is no error to report
+            TestFolder.PumpUntil(() => false, 300);
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "MessageBoxForm");
         }
 
         [Fact]

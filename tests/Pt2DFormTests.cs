@@ -16,10 +16,10 @@ namespace Tests
                 TestFolder.PumpUntil(() => false, 200);
                 Assert.Equal(new[] { "PtRunControl stand-in 1.0" }, host.Inits);
                 Assert.Contains(host.Infos, i => i.Typ == PtMsgTyp.PT_MSG_STATUS && i.Text == "PtRunControl stand-in 1.0");
-                Assert.Contains(host.Infos, i => i.Typ == PtMsgTyp.PT_MSG_PP_CHANGED && i.Text == "demo.ptd");
+                Assert.Contains(host.Infos, i => i.Typ == PtMsgTyp.PT_MSG_PP_CHANGED && i.Text == "Demo.ptd");
 
                 ResultEventArgs r = host.Measure();
-                Assert.Equal("demo.ptd", r.PP_Name);
+                Assert.Equal("Demo.ptd", r.PP_Name);
                 Assert.Equal(0, r.Result);
                 Assert.Equal(1, r.LogFileNumber);
                 Assert.Equal(new[] { "width", "height" }, r.ResultItems.Select(i => i.Name));

@@ -314,23 +314,23 @@ namespace Pt2Dcheck
             bool singleQuoted = false;
 
             while (i < sb.Length) {
+                if (sb[i] == '\x22') {
+                    if (quoted) {
+                        quoted = false;
+                    }
+                    else {
+                        quoted = true;
+                    }
+                }
+                if (sb[i] == '\x27') {
+                    if (singleQuoted) {
+                        singleQuoted = false;
+                    }
+                    else {
+                        singleQuoted = true;
+                    }
+                }
                 for (j = 0; j < anz; j++) {
-                    if (sb[i] == '\x22') {
-                        if (quoted) {
-                            quoted = false;
-                        }
-                        else {
-                            quoted = true;
-                        }
-                    }
-                    if (sb[i] == '\x27') {
-                        if (singleQuoted) {
-                            singleQuoted = false;
-                        }
-                        else {
-                            singleQuoted = true;
-                        }
-                    }
                     if (!quoted & !singleQuoted) {
                         if (sb[i] == keyWords[j][0]) {
                             int len = keyWords[j].Length;
@@ -504,7 +504,7 @@ namespace Pt2Dcheck
 
             lineWithError = -1;
             content.Clear();
-            runControl.GetListOf(PtListTyp.ItList, instructItem.ListHandle);
+            runControl.GetListOf(PtListTyp.PT_LIST_TYP_ITEM, instructItem.ListHandle);
             level = 0;
             StringBuilder sbVar = new StringBuilder();
             for (i = 0; i < instructItem.MaxIndex; i++) {
@@ -526,9 +526,9 @@ namespace Pt2Dcheck
                     }
                 }
                 switch ((PtNodeTyp) instructItem.Attr) {
-                    case PtNodeTyp.ItUnknown:
+                    case PtNodeTyp.PT_NODE_NONE:
                         break;
-                    case PtNodeTyp.ItNewCam:
+                    case PtNodeTyp.PT_NODE_KAMERA:
                         content.Append(' ', 4 * level);
                         content.Append(instructItem.Name);
                         // Header items end in "\r\t" rather than "\n", so AddParams continues on
@@ -536,7 +536,7 @@ namespace Pt2Dcheck
                         content.Append(" 'camera'\r\t");
                         AddParams(paramControl, content, instructItem.Name, level + 1);
                         break;
-                    case PtNodeTyp.ItNewFil:
+                    case PtNodeTyp.PT_NODE_M_BOX:
                         content.Append(' ', 4 * level);
                         content.Append(instructItem.Name);
                         content.Append(" 'filter:");
@@ -544,7 +544,7 @@ namespace Pt2Dcheck
                         content.Append("'\r\t");
                         AddParams(paramControl, content, instructItem.Name, level + 1);
                         break;
-                    case PtNodeTyp.ItFunAddress:
+                    case PtNodeTyp.PT_NODE_RELATION:
                         content.Append(' ', 4 * level);
                         content.Append(instructItem.Name);
                         content.Append(" = ");
@@ -554,13 +554,13 @@ namespace Pt2Dcheck
                         content.Append(paramControl.GetValueString(2));
                         content.Append("\n");
                         break;
-                    case PtNodeTyp.ItNewRes:
+                    case PtNodeTyp.PT_NODE_RESULT:
                         content.Append(' ', 4 * level);
                         content.Append(instructItem.Name);
                         content.Append(" 'result'\r\t");
                         AddParams(paramControl, content, instructItem.Name, level + 1);
                         break;
-                    case PtNodeTyp.ItFun:
+                    case PtNodeTyp.PT_NODE_KNOTEN:
                         content.Append(' ', 4 * level);
                         content.Append(instructItem.Name);
                         content.Append("\n");
@@ -569,7 +569,7 @@ namespace Pt2Dcheck
                         level++;
                         cmdStack.Add(instructItem.Name);
                         break;
-                    case PtNodeTyp.ItSub:
+                    case PtNodeTyp.PT_NODE_SUBR:
                         content.Append(' ', 4 * level);
                         content.Append(instructItem.Name);
                         content.Append(" (subroutine)");
@@ -579,13 +579,13 @@ namespace Pt2Dcheck
                         level++;
                         cmdStack.Add(instructItem.Name);
                         break;
-                    case PtNodeTyp.ItFunNames:
+                    case PtNodeTyp.PT_NODE_VARIABLE:
                         // Function names are not shown as lines. They are collected for
                         // highlighting in the variable colour and for nothing else here.
                         sbVar.Append(instructItem.Name);
                         sbVar.Append("\n");
                         break;
-                    case PtNodeTyp.ItPgmText:
+                    case PtNodeTyp.PT_NODE_TOP_PP:
                         content.Append(' ', 4 * level);
                         content.Append(i18n.GetI18Text(instructItem.Name, lCode));
                         content.Append("\n");
@@ -594,7 +594,7 @@ namespace Pt2Dcheck
                         level++;
                         cmdStack.Add(instructItem.Name);
                         break;
-                    case PtNodeTyp.ItSubText:
+                    case PtNodeTyp.PT_NODE_TOP_SUBR:
                         content.Append(' ', 4 * level);
                         content.Append(i18n.GetI18Text(instructItem.Name, lCode));
                         content.Append("\n");
@@ -603,13 +603,13 @@ namespace Pt2Dcheck
                         level++;
                         cmdStack.Add(instructItem.Name);
                         break;
-                    case PtNodeTyp.ItDisplay:
+                    case PtNodeTyp.PT_NODE_DISPLAY:
                         content.Append(' ', 4 * level);
                         content.Append(instructItem.Name);
                         content.Append(" 'display'\r\t");
                         AddParams(paramControl, content, instructItem.Name, level + 1);
                         break;
-                    case PtNodeTyp.ItComment:
+                    case PtNodeTyp.PT_NODE_COMMENT:
                         content.Append(' ', 4 * level);
                         content.Append("//");
                         paramControl.SelectItem(instructItem.Name);
@@ -660,6 +660,10 @@ namespace Pt2Dcheck
             maxLines = line.Count();
             maxCharInLine = 0;
             for (i = 0; i < maxLines; i++) {
+                // The empty entry after the final '\n' is no line of its own.
+                if (i == maxLines - 1 && line[i].Length == 0) {
+                    break;
+                }
                 int additive = 0;
                 int indent = 0;
                 int neaten;
@@ -1027,6 +1031,11 @@ namespace Pt2Dcheck
                     if (lInfo.start >= 0) {
                         sTab = content.ToString(lInfo.start, lInfo.length).Split(cTab);
                         j = j + sTab.Count();
+                    }
+                    else {
+                        // The text has become shorter than the faulty line: no arrow.
+                        lineWithError = -1;
+                        lNumber = -1;
                     }
                 }
                 if (lNumber >= 0) {
@@ -2010,11 +2019,11 @@ namespace Pt2Dcheck
 
             lineWithError = -1;
             runControl.SetMpToEmpty();
-            runControl.GetListOf(PtListTyp.ItList, instructItem.ListHandle);
+            runControl.GetListOf(PtListTyp.PT_LIST_TYP_ITEM, instructItem.ListHandle);
             i = 0;
             while (i < instructItem.MaxIndex) {
                 instructItem.Index((uint)i);
-                if (instructItem.Attr == (int)PtNodeTyp.ItNewCam) {
+                if (instructItem.Attr == (int)PtNodeTyp.PT_NODE_KAMERA) {
                     runControl.CutItem(instructItem.Name, false);
                 }
                 i++;
@@ -2022,7 +2031,7 @@ namespace Pt2Dcheck
             instructItem.Dispose();
             i = 0;
             while (i < lines.Count() && itemCnt == 1) {
-                PtNodeTyp itemTyp = PtNodeTyp.ItUnknown;
+                PtNodeTyp itemTyp = PtNodeTyp.PT_NODE_NONE;
                 char[] charTrenn = { '=', '~' };
                 string[] strSplit = lines[i].Split(charTrenn), strArr = { "" };
                 char[] delim = { ' ', ':', '\x27' };
@@ -2052,32 +2061,32 @@ namespace Pt2Dcheck
                                     else {
                                         itemName = strArr[0].Trim();
                                         if (itemName.Length > 0) {
-                                            itemTyp = PtNodeTyp.ItFun;
+                                            itemTyp = PtNodeTyp.PT_NODE_KNOTEN;
                                         }
                                     }
                                 }
                             }
                             if (itemName.CompareTo(i18n.GetI18Text("PtTopInstructions", lCode)) == 0) {
-                                itemTyp = PtNodeTyp.ItPgmText;
+                                itemTyp = PtNodeTyp.PT_NODE_TOP_PP;
                             }
                             if (itemName.CompareTo(i18n.GetI18Text("PtSubroutines", lCode)) == 0) {
-                                itemTyp = PtNodeTyp.ItSubText;
+                                itemTyp = PtNodeTyp.PT_NODE_TOP_SUBR;
                             }
                             if (strArr.Count() > 1) {
                                 if (strArr[1].Trim().CompareTo("camera") == 0) {
-                                    itemTyp = PtNodeTyp.ItNewCam;
+                                    itemTyp = PtNodeTyp.PT_NODE_KAMERA;
                                 }
                                 if (strArr[1].Trim().CompareTo("filter") == 0) {
-                                    itemTyp = PtNodeTyp.ItNewFil;
+                                    itemTyp = PtNodeTyp.PT_NODE_M_BOX;
                                 }
                                 if (strArr[1].Trim().CompareTo("result") == 0) {
-                                    itemTyp = PtNodeTyp.ItNewRes;
+                                    itemTyp = PtNodeTyp.PT_NODE_RESULT;
                                 }
                                 if (strArr[1].Trim().CompareTo("(subroutine)") == 0) {
-                                    itemTyp = PtNodeTyp.ItSub;
+                                    itemTyp = PtNodeTyp.PT_NODE_SUBR;
                                 }
                                 if (strArr[1].Trim().CompareTo("display") == 0) {
-                                    itemTyp = PtNodeTyp.ItDisplay;
+                                    itemTyp = PtNodeTyp.PT_NODE_DISPLAY;
                                 }
                             }
                         }
@@ -2091,7 +2100,7 @@ namespace Pt2Dcheck
                             // a parameter of the most recent itemName.
                             if (entryName[0] != '.') {
                                 itemName = entryName; 
-                                itemTyp = PtNodeTyp.ItFunAddress;
+                                itemTyp = PtNodeTyp.PT_NODE_RELATION;
                             }
                             else {
                                 entryName = entryName.TrimStart(new[] { '.' });
@@ -2101,7 +2110,7 @@ namespace Pt2Dcheck
                     }
                 }
                 else {
-                    itemTyp = PtNodeTyp.ItComment;
+                    itemTyp = PtNodeTyp.PT_NODE_COMMENT;
                     // Comment lines get a fresh generated item name. The text is stored in
                     // parameter 0, which FillEditorWin reads back.
                     itemName = runControl.GetNextCommentName();
@@ -2109,11 +2118,11 @@ namespace Pt2Dcheck
                 }
 
                 switch (itemTyp) {
-                    case PtNodeTyp.ItUnknown:
+                    case PtNodeTyp.PT_NODE_NONE:
                         break;
-                    case PtNodeTyp.ItPgmText:
+                    case PtNodeTyp.PT_NODE_TOP_PP:
                         break;
-                    case PtNodeTyp.ItSubText:
+                    case PtNodeTyp.PT_NODE_TOP_SUBR:
                         break;
                     default:
                         // Every item must sit inside an open block. An item at level 0, or one
@@ -2130,7 +2139,7 @@ namespace Pt2Dcheck
                             itemCnt = 0;
                         }
                         if (itemCnt == 1) {
-                            if (itemTyp == PtNodeTyp.ItNewFil && paramControl != null) {
+                            if (itemTyp == PtNodeTyp.PT_NODE_M_BOX && paramControl != null) {
                                 paramControl.SelectItem(itemName);
                                 // The filter kind comes from the header "name 'filter:kind'".
                                 // Splitting on space, ':' and the quote gives { name, "filter",
@@ -2142,7 +2151,7 @@ namespace Pt2Dcheck
                                     paramControl.Update(false, PtRcDataSetFlag.PtRcDataSetInit);
                                 }
                             }
-                            if (itemTyp == PtNodeTyp.ItFunAddress && paramControl != null) {
+                            if (itemTyp == PtNodeTyp.PT_NODE_RELATION && paramControl != null) {
                                 // Assigned expressions and comments must be shorter than 128
                                 // characters. A longer one shows a dialog and stops the scan at
                                 // this line.
@@ -2164,7 +2173,7 @@ namespace Pt2Dcheck
                                     lineWithError = i;
                                 }
                             }
-                            if (itemTyp == PtNodeTyp.ItComment && paramControl != null) {
+                            if (itemTyp == PtNodeTyp.PT_NODE_COMMENT && paramControl != null) {
                                 if (itemString.Length < 128) {
                                     paramControl.SelectItem(itemName);
                                     paramControl.SetValueString(0, itemString);
@@ -2542,32 +2551,32 @@ namespace Pt2Dcheck
         {
             string funcTipFileName = "";
 
-            if (instructionLanguage == PtScriptLanguageCode.PtScriptLanguageDe &&
-                    surfaceLanguage == PtLanguageCode.PtLanguageDe) {
+            if (instructionLanguage == PtScriptLanguageCode.LCODE_DE &&
+                    surfaceLanguage == PtLanguageCode.LCODE_DE) {
                 extTab = this.extTab_de;
                 funcTipFileName = "functips_de_de.txt";
             }
-            if (instructionLanguage == PtScriptLanguageCode.PtScriptLanguageEn &&
-                    surfaceLanguage == PtLanguageCode.PtLanguageDe) {
+            if (instructionLanguage == PtScriptLanguageCode.LCODE_EN &&
+                    surfaceLanguage == PtLanguageCode.LCODE_DE) {
                 extTab = this.extTab_en;
                 funcTipFileName = "functips_en_de.txt";
             }
-            if (instructionLanguage == PtScriptLanguageCode.PtScriptLanguageEn &&
-                    surfaceLanguage == PtLanguageCode.PtLanguageEn) {
+            if (instructionLanguage == PtScriptLanguageCode.LCODE_EN &&
+                    surfaceLanguage == PtLanguageCode.LCODE_EN) {
                 extTab = this.extTab_en;
                 funcTipFileName = "functips_en_en.txt";
             }
-            if (instructionLanguage == PtScriptLanguageCode.PtScriptLanguageEn &&
-                    surfaceLanguage == PtLanguageCode.PtLanguageFr) {
+            if (instructionLanguage == PtScriptLanguageCode.LCODE_EN &&
+                    surfaceLanguage == PtLanguageCode.LCODE_FR) {
                 extTab = this.extTab_en;
                 funcTipFileName = "functips_en_fr.txt";
             }
-            if (instructionLanguage == PtScriptLanguageCode.PtScriptLanguageEn &&
-                    surfaceLanguage == PtLanguageCode.PtLanguageEs) {
+            if (instructionLanguage == PtScriptLanguageCode.LCODE_EN &&
+                    surfaceLanguage == PtLanguageCode.LCODE_ES) {
                 extTab = this.extTab_en;
                 funcTipFileName = "functips_en_es.txt";
             }
-            LoadLanguageTipFile(workPath + "\\" + funcTipFileName);
+            LoadLanguageTipFile(Path.Combine(workPath, funcTipFileName));
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace Pt2Dcheck
     {
       if (runControl != null)
       {
-        if (runControl.GetTypOfItem(textBox1.Text) == PtNodeTyp.NT_FOLDER)
+        if (runControl.GetTypOfItem(textBox1.Text) == PtNodeTyp.PT_NODE_KNOTEN)
           this.DialogResult = DialogResult.OK;
       }
       else
@@ -182,7 +182,7 @@ namespace Pt2Dcheck
       if ((runControl != null) && (textBox1 != null))
       {
         Color textColor;
-        if (runControl.GetTypOfItem(textBox1.Text) == PtNodeTyp.NT_FOLDER)
+        if (runControl.GetTypOfItem(textBox1.Text) == PtNodeTyp.PT_NODE_KNOTEN)
           textColor = Color.Black;
         else
           textColor = Color.Red;
@@ -198,7 +198,7 @@ namespace Pt2Dcheck
       {
         if (runControl != null)
         {
-          if (runControl.GetTypOfItem(textBox1.Text) == PtNodeTyp.NT_FOLDER)
+          if (runControl.GetTypOfItem(textBox1.Text) == PtNodeTyp.PT_NODE_KNOTEN)
             this.DialogResult = DialogResult.OK;
         }
         else

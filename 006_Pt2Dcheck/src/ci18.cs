@@ -456,7 +456,7 @@ namespace Pt2Dcheck
 
     /// <summary>
     /// Returns the caption for a control identifier in the requested language, or an empty string
-    /// when no row matches. For example, ("sichernToolStripMenuItem", LCenglish) gives "save". The
+    /// when no row matches. For example, ("sichernToolStripMenuItem", LCODE_EN) gives "save". The
     /// name must not be null, because CompareTo is called on it.
     /// </summary>
     public string GetI18Text(string name, Pt2dClient.PtLanguageCode lCode)
@@ -466,9 +466,9 @@ namespace Pt2Dcheck
         i18TextTable[] sprache = deText;
         int i;
         string i18txt = "";
-        if (lCode == Pt2dClient.PtLanguageCode.LCenglish) sprache = enText;
-        if (lCode == Pt2dClient.PtLanguageCode.LCfrench) sprache = frText;
-        if (lCode == Pt2dClient.PtLanguageCode.LCspain) sprache = esText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_EN) sprache = enText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_FR) sprache = frText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_ES) sprache = esText;
         // The loop never stops early. Every row is compared, and a later row with the same
         // identifier overrides an earlier one. Count() on an array uses the array length, so it
         // does not enumerate the table on each pass.
@@ -495,9 +495,9 @@ namespace Pt2Dcheck
         // If the caption is not found, it is handed back unchanged. A caller can detect this only
         // by checking whether the result equals its input.
         string i18ID = text;            // fallback
-        if (lCode == Pt2dClient.PtLanguageCode.LCenglish) sprache = enText;
-        if (lCode == Pt2dClient.PtLanguageCode.LCfrench) sprache = frText;
-        if (lCode == Pt2dClient.PtLanguageCode.LCspain) sprache = esText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_EN) sprache = enText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_FR) sprache = frText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_ES) sprache = esText;
         // The full scan with last match winning matters here, because captions repeat. In German,
         // "Einfügen" occurs for einfügenToolStripMenuItem, pasteToolStripMenuItem and
         // dialogTitlePaste, and this returns "dialogTitlePaste". An empty caption matches every
@@ -524,9 +524,9 @@ namespace Pt2Dcheck
         i18TextTable[] sprache = deText;
         int i;
         string i18txt= "";
-        if (lCode == Pt2dClient.PtLanguageCode.LCenglish) sprache = enText;
-        if (lCode == Pt2dClient.PtLanguageCode.LCfrench) sprache = frText;
-        if (lCode == Pt2dClient.PtLanguageCode.LCspain) sprache = esText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_EN) sprache = enText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_FR) sprache = frText;
+        if (lCode == Pt2dClient.PtLanguageCode.LCODE_ES) sprache = esText;
         // Same full scan as GetI18Text. The last row with a matching identifier decides the
         // result, so duplicate identifiers are resolved by table order.
         for (i = 0; i < sprache.Count(); i++)

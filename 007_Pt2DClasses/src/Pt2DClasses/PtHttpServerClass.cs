@@ -629,7 +629,9 @@ namespace Pt2DClasses
 			}
 			catch (Exception ex) 
 			{
-				System.Windows.Forms.MessageBox.Show(ex.Message);
+				// Stopping the listener ends the pending request with an exception; that is no error.
+				if (_listener.IsListening)
+					System.Windows.Forms.MessageBox.Show(ex.Message);
 			}
 		}
 

@@ -1,0 +1,213 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Pt2DClasses;
+using Pt2Dcheck;
+using Pt2dClient;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Pt2Dcheck started on a copy of the example project, its editor filled.</summary>
+    public sealed class CheckApp : IDisposable
+    {
+        public readonly TestFolder Folder = new TestFolder("007_Pt2DClasses/example");
+        public readonly MainForm Form;
+
+        public CheckApp(string moreInstructions = "")
+        {
+            File.AppendAllText(ProjectFile("Demo.ptd"), moreInstructions);
+            Form = new MainForm(Folder.Path, "Demo", "");
+            Form.Show();
+            Assert.True(TestFolder.PumpUntil(() => Text.Contains("scale")));
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        public EditorForm Editor { get { return Field<EditorForm>(Form, "editorForm1"); } }
+        public Pt2DForm View { get { return Field<Pt2DForm>(Form, "pt2DForm1"); } }
+        public StringBuilder Content { get { return Field<StringBuilder>(Editor, "content"); } }
+        public string Text { get { return Content.ToString(); } }
+        public string ProjectFile(string name) { return Path.Combine(Folder.Path, "Projects", "Demo", name); }
+
+        public void Press(string caption)
+        {
+            Field<FlowLayoutPanel>(Form, "buttonPanel").Controls.OfType<Button>().First(b => b.Text == caption).PerformClick();
+        }
+
+        public ResultEventArgs Measure()
+        {
+            ResultEventArgs result = null;
+            MeasureRdyEventHandler handler = (s, e) => result = e;
+            View.MeasureRdy += handler;
+            Press("Einzelmessung");
+            Assert.True(TestFolder.PumpUntil(() => result != null));
+            View.MeasureRdy -= handler;
+            return result;
+        }
+
+        public void Dispose()
+        {
+            Form.Close();
+            foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
+                open.Dispose();
+            Folder.Dispose();
+        }
+    }
+
+    public class Pt2DcheckTests
+    {
+        [Fact]
+        public void TheEditorShowsTheInstructionSetAndAnAppliedEditChangesTheEngineItems()
+        {
+            using (var app = new CheckApp())
+            {
+                Assert.StartsWith("Prüfschritte\r\n{\r\n    cam1 'camera'\r\t", app.Text);
+                Assert.Contains("    edges 'filter:edge'\r\t        .filter : = edge\r\t", app.Text);
+                Assert.Contains("    scale = 0.5\r\n    //width and height of the part\r\n", app.Text);
+                Assert.Contains("    width 'result'\r\t        .value : = 12.5\r\t        .colour : = 2\r\t        .comment : = mm\r\n", app.Text);
+                Assert.EndsWith("}\r\n\r\nUnterprogramme\r\n{\r\n}\r\n\r\n", app.Text);
+
+                string edited = app.Text.Replace("scale = 0.5", "scale = 0.75").Replace(".value : = 7.25", ".value : = 8")
+                    .Replace("Unterprogramme", "    depth 'result'\r\n}\r\n\r\nUnterprogramme").Replace("}\r\n\r\n    depth", "    depth");
+                app.Content.Clear().Append(edited);
+                app.Press("Änderungen übernehmen");
+
+                var parameters = CheckApp.Field<ParamAccess.PtRcParamControl>(app.Form, "paramControl");
+                parameters.SelectItem("scale");
+                Assert.Equal("0.75", parameters.GetValueString(2));
+                Assert.Equal(PtNodeTyp.PT_NODE_COMMENT, app.View.RunControl.GetTypOfItem("C_000"));
+                ResultEventArgs r = app.Measure();
+                Assert.Equal(new[] { "width", "height", "depth" }, r.ResultItems.Select(i => i.Name));
+                Assert.Equal(new[] { "12.500", "8.000", "0.000" }, r.ResultItems.Select(i => i.Text));
+                Assert.Equal(12, r.ResultItems[1].GetParam(0));
+            }
+        }
+
+        [Fact]
+        public void AFaultyLineStopsTheScanAndIsScrolledIntoView()
+        {
+            string results = string.Concat(Enumerable.Range(0, 60).Select(i => "item result r" + i + " PtTopInstructions\n"));
+            using (var app = new CheckApp(results))
+            {
+                Assert.Equal(0, app.Editor.AutoScrollPosition.Y);
+                string faulty = app.Text.Replace("    r50 'result'\r\t        .value :", "    r50 'result'\r\t        .missing :");
+                app.Content.Clear().Append(faulty);
+                app.Press("Änderungen übernehmen");
+                Assert.Equal(PtNodeTyp.PT_NODE_RESULT, app.View.RunControl.GetTypOfItem("r50"));
+                Assert.Equal(PtNodeTyp.PT_NODE_NONE, app.View.RunControl.GetTypOfItem("r51"));
+                // entries: 2 opening lines, camera and filter with 2 parameters each, scale, the
+                // comment, width, height and r0 to r49 with 3 parameters each, then r50's header
+                Assert.Equal(2 + 3 + 3 + 2 + 4 + 4 + 50 * 4 + 1, CheckApp.Field<int>(app.Editor, "lineWithError"));
+                Assert.True(app.Editor.AutoScrollPosition.Y < 0);
+            }
+        }
+
+        [Fact]
+        public void EachMeasurementShowsInTheResultWindowWhoseMessageClosesIt()
+        {
+            using (var app = new CheckApp())
+            {
+                app.Measure();
+                app.Measure();
+                ResultWin window = Application.OpenForms.OfType<ResultWin>().Single();
+                Assert.Equal("Result_Demo.ptd", window.Text);
+                var status = CheckApp.Field<StatusStrip>(window, "statusStrip1");
+                Assert.Equal(new[] { "2", "2", "100%" }, new[] { 1, 2, 3 }.Select(i => CheckApp.Field<ToolStripStatusLabel>(window, "toolStripStatusLabel" + i).Text));
+                CheckApp.Field<ToolStripSplitButton>(window, "toolStripSplitButton1").PerformButtonClick();
+                Assert.Equal(16, new FileInfo(app.ProjectFile("Result_Demo.ptd.ptf")).Length);
+
+                IntPtr rc = StandIn._ICreateRunControl();
+                StandIn.PtStandIn_QueueMessage(rc, (int)PtMsgTyp.PT_MSG_CLOSE_ALL_RES_WIN, 0, null);
+                StandIn.ReleaseRunControl(rc);
+                Assert.True(TestFolder.PumpUntil(() => window.IsDisposed));
+            }
+        }
+
+        [Fact]
+        public void AVariableChangeStepSetsTheParameterThatTheNextMeasurementReports()
+        {
+            using (var app = new CheckApp())
+            {
+                app.Press("+");
+                Assert.Equal("13.000", app.Measure().ResultItems[0].Text);
+                app.Press("-");
+                app.Press("-");
+                Assert.Equal("12.000", app.Measure().ResultItems[0].Text);
+                Assert.Equal(12.0, new PersistVarChangeEventInfo(Path.Combine(app.Folder.Path, "Projects", "Demo") + "/").vceInfo.current);
+            }
+        }
+
+        [Fact]
+        public void I18NLooksUpCaptionsAndIdentifiersBothWays()
+        {
+            var i18n = new I18N();
+            Assert.Equal("save", i18n.GetI18Text("sichernToolStripMenuItem", PtLanguageCode.LCODE_EN));
+            Assert.Equal("Sichern", i18n.GetI18Text("sichernToolStripMenuItem", PtLanguageCode.LCODE_DE));
+            Assert.Equal("sichernToolStripMenuItem", i18n.GetI18NameID("save", PtLanguageCode.LCODE_EN));
+            Assert.Equal("PtTopInstructions", i18n.GetI18NameID("Prüfschritte", PtLanguageCode.LCODE_DE));
+            Assert.Equal("no caption", i18n.GetI18NameID("no caption", PtLanguageCode.LCODE_FR));
+            Assert.Equal("", i18n.GetI18Text("unknown", PtLanguageCode.LCODE_ES));
+        }
+
+        static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+        }
+
+        [Fact]
+        public void KeywordsAreColouredOutsideQuotesOnly()
+        {
+            using (var editor = new EditorForm())
+            {
+                var line = new StringBuilder("x = \"Abs\" + Abs(1)\r");
+                Call(editor, "HeighlightIt", line, new[] { "Abs", "Max" }, "@02", false, false);
+                Assert.Equal("x = \"Abs\" + @02Abs@00(1)\r", line.ToString());
+            }
+        }
+
+        [Fact]
+        public void FormattingTwiceKeepsTheText()
+        {
+            using (var editor = new EditorForm())
+            {
+                var content = CheckApp.Field<StringBuilder>(editor, "content");
+                content.Append("F\n{\n.a = 1\n}\n");
+                Call(editor, "FormatText");
+                Assert.Equal("F\r\n{\r\n        .a = 1\r\n}\r\n", content.ToString());
+                Call(editor, "FormatText");
+                Assert.Equal("F\r\n{\r\n        .a = 1\r\n}\r\n", content.ToString());
+            }
+        }
+
+        [Fact]
+        public void PaintingEndsWhenTheFaultyLineLiesPastTheText()
+        {
+            using (var editor = new EditorForm())
+            using (var bitmap = new Bitmap(200, 200))
+            using (var graphics = Graphics.FromImage(bitmap))
+            {
+                editor.SetLanguage(PtScriptLanguageCode.LCODE_DE, PtLanguageCode.LCODE_DE, Path.GetDirectoryName(typeof(EditorForm).Assembly.Location));
+                CheckApp.Field<StringBuilder>(editor, "content").Append("a\r\nb\r\n");
+                editor.GetType().GetField("lineWithError", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 5);
+                Exception failure = null;
+                var paint = new Thread(() =>
+                {
+                    try { Call(editor, "OnPaint", new PaintEventArgs(graphics, new Rectangle(0, 0, 200, 200))); }
+                    catch (Exception e) { failure = e; }
+                }) { IsBackground = true };
+                paint.Start();
+                Assert.True(paint.Join(5000));
+                Assert.Null(failure);
+            }
+        }
+    }
+}
