@@ -342,12 +342,11 @@ static void queue(RC *rc, int32_t typ, int32_t param, int32_t flag, const char *
     rc->tail = m;
 }
 
+/* a relative path is resolved when a file is opened, against the working directory then */
 EXPORT void SetProjPath(const char *path)
 {
-    char tmp[PATH_MAX];
-    snprintf(tmp, sizeof tmp, "%s", path ? path : ".");
-    for (char *p = tmp; *p; p++) if (*p == '\\') *p = '/';
-    if (!realpath(tmp, nextProject)) snprintf(nextProject, sizeof nextProject, "%s", tmp);
+    snprintf(nextProject, sizeof nextProject, "%s", path ? path : ".");
+    for (char *p = nextProject; *p; p++) if (*p == '\\') *p = '/';
 }
 
 static void addItem(RC *rc, Item *after, const char *name, const char *parent, const char *kind, int32_t type);
