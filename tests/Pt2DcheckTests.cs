@@ -27,20 +27,15 @@ namespace Tests
             Assert.True(TestFolder.PumpUntil(() => Text.Contains("scale")));
         }
 
-        public static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        public EditorForm Editor { get { return Field<EditorForm>(Form, "editorForm1"); } }
-        public Pt2DForm View { get { return Field<Pt2DForm>(Form, "pt2DForm1"); } }
-        public StringBuilder Content { get { return Field<StringBuilder>(Editor, "content"); } }
+        public EditorForm Editor { get { return TestFolder.Field<EditorForm>(Form, "editorForm1"); } }
+        public Pt2DForm View { get { return TestFolder.Field<Pt2DForm>(Form, "pt2DForm1"); } }
+        public StringBuilder Content { get { return TestFolder.Field<StringBuilder>(Editor, "content"); } }
         public string Text { get { return Content.ToString(); } }
         public string ProjectFile(string name) { return Path.Combine(Folder.Path, "Projects", "Demo", name); }
 
         public void Press(string caption)
         {
-            Field<FlowLayoutPanel>(Form, "buttonPanel").Controls.OfType<Button>().First(b => b.Text == caption).PerformClick();
+            TestFolder.Field<FlowLayoutPanel>(Form, "buttonPanel").Controls.OfType<Button>().First(b => b.Text == caption).PerformClick();
         }
 
         public ResultEventArgs Measure()
@@ -81,7 +76,7 @@ namespace Tests
                 app.Content.Clear().Append(edited);
                 app.Press("Änderungen übernehmen");
 
-                var parameters = CheckApp.Field<ParamAccess.PtRcParamControl>(app.Form, "paramControl");
+                var parameters = TestFolder.Field<ParamAccess.PtRcParamControl>(app.Form, "paramControl");
                 parameters.SelectItem("scale");
                 Assert.Equal("0.75", parameters.GetValueString(2));
                 Assert.Equal(PtNodeTyp.PT_NODE_COMMENT, app.View.RunControl.GetTypOfItem("C_000"));
@@ -106,7 +101,7 @@ namespace Tests
                 Assert.Equal(PtNodeTyp.PT_NODE_NONE, app.View.RunControl.GetTypOfItem("r51"));
                 // entries: 2 opening lines, camera and filter with 2 parameters each, scale, the
                 // comment, width, height and r0 to r49 with 3 parameters each, then r50's header
-                Assert.Equal(2 + 3 + 3 + 2 + 4 + 4 + 50 * 4 + 1, CheckApp.Field<int>(app.Editor, "lineWithError"));
+                Assert.Equal(2 + 3 + 3 + 2 + 4 + 4 + 50 * 4 + 1, TestFolder.Field<int>(app.Editor, "lineWithError"));
                 Assert.True(app.Editor.AutoScrollPosition.Y < 0);
             }
         }
@@ -120,9 +115,8 @@ namespace Tests
                 app.Measure();
                 ResultWin window = Application.OpenForms.OfType<ResultWin>().Single();
                 Assert.Equal("Result_Demo.ptd", window.Text);
-                var status = CheckApp.Field<StatusStrip>(window, "statusStrip1");
-                Assert.Equal(new[] { "2", "2", "100%" }, new[] { 1, 2, 3 }.Select(i => CheckApp.Field<ToolStripStatusLabel>(window, "toolStripStatusLabel" + i).Text));
-                CheckApp.Field<ToolStripSplitButton>(window, "toolStripSplitButton1").PerformButtonClick();
+                Assert.Equal(new[] { "2", "2", "100%" }, new[] { 1, 2, 3 }.Select(i => TestFolder.Field<ToolStripStatusLabel>(window, "toolStripStatusLabel" + i).Text));
+                TestFolder.Field<ToolStripSplitButton>(window, "toolStripSplitButton1").PerformButtonClick();
                 Assert.Equal(16, new FileInfo(app.ProjectFile("Result_Demo.ptd.ptf")).Length);
 
                 IntPtr rc = StandIn._ICreateRunControl();
@@ -158,18 +152,13 @@ namespace Tests
             Assert.Equal("", i18n.GetI18Text("unknown", PtLanguageCode.LCODE_ES));
         }
 
-        static object Call(object target, string method, params object[] args)
-        {
-            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
-        }
-
         [Fact]
         public void KeywordsAreColouredOutsideQuotesOnly()
         {
             using (var editor = new EditorForm())
             {
                 var line = new StringBuilder("x = \"Abs\" + Abs(1)\r");
-                Call(editor, "HeighlightIt", line, new[] { "Abs", "Max" }, "@02", false, false);
+                TestFolder.Call(editor, "HeighlightIt", line, new[] { "Abs", "Max" }, "@02", false, false);
                 Assert.Equal("x = \"Abs\" + @02Abs@00(1)\r", line.ToString());
             }
         }
@@ -179,11 +168,11 @@ namespace Tests
         {
             using (var editor = new EditorForm())
             {
-                var content = CheckApp.Field<StringBuilder>(editor, "content");
+                var content = TestFolder.Field<StringBuilder>(editor, "content");
                 content.Append("F\n{\n.a = 1\n}\n");
-                Call(editor, "FormatText");
+                TestFolder.Call(editor, "FormatText");
                 Assert.Equal("F\r\n{\r\n        .a = 1\r\n}\r\n", content.ToString());
-                Call(editor, "FormatText");
+                TestFolder.Call(editor, "FormatText");
                 Assert.Equal("F\r\n{\r\n        .a = 1\r\n}\r\n", content.ToString());
             }
         }
@@ -196,12 +185,12 @@ namespace Tests
             using (var graphics = Graphics.FromImage(bitmap))
             {
                 editor.SetLanguage(PtScriptLanguageCode.LCODE_DE, PtLanguageCode.LCODE_DE, Path.GetDirectoryName(typeof(EditorForm).Assembly.Location));
-                CheckApp.Field<StringBuilder>(editor, "content").Append("a\r\nb\r\n");
+                TestFolder.Field<StringBuilder>(editor, "content").Append("a\r\nb\r\n");
                 editor.GetType().GetField("lineWithError", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 5);
                 Exception failure = null;
                 var paint = new Thread(() =>
                 {
-                    try { Call(editor, "OnPaint", new PaintEventArgs(graphics, new Rectangle(0, 0, 200, 200))); }
+                    try { TestFolder.Call(editor, "OnPaint", new PaintEventArgs(graphics, new Rectangle(0, 0, 200, 200))); }
                     catch (Exception e) { failure = e; }
                 }) { IsBackground = true };
                 paint.Start();

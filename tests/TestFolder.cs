@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -49,6 +50,18 @@ namespace Tests
                 System.Threading.Thread.Sleep(5);
             }
             return true;
+        }
+
+        /// <summary>The value of an object's private field.</summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Calls an object's non-public method, such as a control's OnClick, as a user action would.</summary>
+        public static object Call(object target, string method, params object[] args)
+        {
+            return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
         }
 
         public void Dispose()

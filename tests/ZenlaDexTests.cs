@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Pt2DClasses;
 using Pt2dClient;
@@ -40,18 +39,12 @@ namespace Tests
 
         public T Field<T>(string name)
         {
-            return (T)typeof(ZenlaDex.Form1).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+            return TestFolder.Field<T>(Form, name);
         }
 
         public Pt2DForm View(int station) { return Field<Pt2DForm>("pt2DForm" + station); }
         public Panel Panel(int station) { return Field<Panel>("panel" + station); }
         public Button StopButton { get { return Field<Button>("button1"); } }
-
-        /// <summary>Raises a control's protected On... method, as a user action would.</summary>
-        public static void Raise(Control control, string method, EventArgs e)
-        {
-            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { e });
-        }
 
         public TextBox ResultBox(int station, string name)
         {
@@ -110,7 +103,7 @@ namespace Tests
                     ((Button)dialog.Controls["button1"]).PerformClick();
                 };
                 timer.Start();
-                OperatorScreen.Raise(screen.Field<PictureBox>("pictureBox1"), "OnDoubleClick", EventArgs.Empty);
+                TestFolder.Call(screen.Field<PictureBox>("pictureBox1"), "OnDoubleClick", EventArgs.Empty);
             }
         }
 
@@ -141,7 +134,7 @@ namespace Tests
             {
                 var modes = new List<int>();
                 screen.View(1).ApplicationInfo += (s, e) => { if (e.Typ == PtMsgTyp.PT_MSG_APPL_MODE) modes.Add(e.Parameter); };
-                OperatorScreen.Raise(screen.View(1), "OnClick", new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0));
+                TestFolder.Call(screen.View(1), "OnClick", new MouseEventArgs(MouseButtons.Right, 1, 10, 10, 0));
                 Assert.True(TestFolder.PumpUntil(() => modes.Count == 3));
                 Assert.Equal(new[] { 0, 0, 2 }, modes);
                 Assert.Equal("102.400", screen.ResultBox(1, "posX").Text);
