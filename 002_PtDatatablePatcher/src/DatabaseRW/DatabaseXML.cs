@@ -25,8 +25,9 @@ namespace DatabaseRW
         }
 
         /// <summary>
-        /// The argument is "table.row.field"; a string with fewer than three dot parts throws
-        /// IndexOutOfRangeException before the try. The row part is read but not used.
+        /// The argument is "table.row.field"; the last two dot parts are row and field, so the
+        /// table path may hold dots. A string with fewer than two dot parts throws before the try.
+        /// The row part is read but not used.
         /// </summary>
         public DataType GetType(string Db_Record_Field_Name)
         {
@@ -35,9 +36,9 @@ namespace DatabaseRW
              char[] splitters = { '.' };
              string[] dbError = Db_Record_Field_Name.Split(splitters);
 
-             string DbName = dbError[0];
-             string RecordName = dbError[1];
-             string fieldName = dbError[2];
+             string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
+             string RecordName = dbError[dbError.Length - 2];
+             string fieldName = dbError[dbError.Length - 1];
 
              DataType dataType = DataType.DataNone;
              System.Type type = null;
@@ -95,9 +96,9 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
-            string fieldName = dbError[2];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
+            string RecordName = dbError[dbError.Length - 2];
+            string fieldName = dbError[dbError.Length - 1];
             bool retVal = false;
             try
             {
@@ -151,9 +152,9 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
-            string fieldName = dbError[2];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
+            string RecordName = dbError[dbError.Length - 2];
+            string fieldName = dbError[dbError.Length - 1];
             bool retVal = false;
             try
             {
@@ -173,10 +174,13 @@ namespace DatabaseRW
                         if (fetchedValue != null && fetchedValue.GetType().Name.CompareTo("Int64") == 0)
                         {
                             long longValue = (long)DbRecord[fieldName];
-                            // The cast drops the high bits without a check, so a value above
-                            // 2147483647 wraps to a negative number.
-                            value = (int)longValue;
-                            retVal = true;
+                            // A value outside the int range is refused with its type in
+                            // lastError, set by the check below.
+                            if (longValue >= int.MinValue && longValue <= int.MaxValue)
+                            {
+                                value = (int)longValue;
+                                retVal = true;
+                            }
                         }
                         else
                         {
@@ -218,9 +222,9 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
-            string fieldName = dbError[2];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
+            string RecordName = dbError[dbError.Length - 2];
+            string fieldName = dbError[dbError.Length - 1];
             bool retVal = false;
             try
             {
@@ -270,9 +274,9 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
-            string fieldName = dbError[2];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
+            string RecordName = dbError[dbError.Length - 2];
+            string fieldName = dbError[dbError.Length - 1];
             bool retVal = false;
 
             try
@@ -329,9 +333,9 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
-            string fieldName = dbError[2];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
+            string RecordName = dbError[dbError.Length - 2];
+            string fieldName = dbError[dbError.Length - 1];
             bool retVal = false;
 
             try
@@ -380,9 +384,9 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
-            string fieldName = dbError[2];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
+            string RecordName = dbError[dbError.Length - 2];
+            string fieldName = dbError[dbError.Length - 1];
             bool retVal = false;
             try
             {
@@ -429,8 +433,8 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 1);
+            string RecordName = dbError[dbError.Length - 1];
             bool retVal = false;
             try
             {
@@ -481,8 +485,8 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 1);
+            string RecordName = dbError[dbError.Length - 1];
             bool retVal = false;
             try
             {
@@ -534,8 +538,8 @@ namespace DatabaseRW
             char[] splitters = { '.' };
             string[] dbError = Db_Record_Name.Split(splitters);
 
-            string DbName = dbError[0];
-            string RecordName = dbError[1];
+            string DbName = string.Join(".", dbError, 0, dbError.Length - 1);
+            string RecordName = dbError[dbError.Length - 1];
             bool retVal = false;
             try
             {

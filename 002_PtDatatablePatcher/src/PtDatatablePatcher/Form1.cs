@@ -18,7 +18,9 @@ namespace PtDatatablePatcher
         private void Form1_Load(object sender, EventArgs e)
         {
             // Paths come back relative to the working directory, so the tool only finds projects
-            // when started from the folder that holds "Projects".
+            // when started from the folder that holds "Projects"; without it the list stays empty.
+            if (!System.IO.Directory.Exists("Projects"))
+                return;
             string[] directories = System.IO.Directory.GetDirectories("Projects");
             char[] splitters = { (char)('\\'), System.IO.Path.DirectorySeparatorChar };
             for (int i = 0; i < directories.Count(); i++)
@@ -33,8 +35,7 @@ namespace PtDatatablePatcher
 
         private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Stays empty until a project is picked; GetFiles on an empty path then throws before
-            // any patch runs.
+            // Stays empty until a project is picked; execute does nothing until then.
             currentProject = System.IO.Path.Combine("Projects", comboBox1.Text, "Database");
         }
 
@@ -44,6 +45,8 @@ namespace PtDatatablePatcher
 
            
             List<string> excludes = new List<string>();
+            if (currentProject.Length == 0)
+                return;
             string[] allfiles = System.IO.Directory.GetFiles(currentProject, "*.xml");
             // Patterns are plain substrings separated by ';'; empty entries are dropped so a
             // trailing ';' does not exclude every file.
@@ -64,14 +67,11 @@ namespace PtDatatablePatcher
                 }
                 if(Alow)
                 {
-                    char[] splitters3 = { (char)('.') };
-                    // Everything from the first '.' on is cut off, giving the table path without
-                    // ".xml"; a dot anywhere earlier in the path truncates it too.
-                    string[] namesplit = allfiles[i].Split(splitters3);
-
+                    // Only the ".xml" extension is cut off, giving the table path; dots in folder
+                    // or table names stay.
                     // Despite its name this list holds the files that are kept, not the excluded
                     // ones.
-                    excludes.Add(namesplit[0]);
+                    excludes.Add(System.IO.Path.ChangeExtension(allfiles[i], null));
                 }
             }
 
@@ -102,8 +102,8 @@ namespace PtDatatablePatcher
                                     string[] datapair = words[2].Split(splittersE, StringSplitOptions.RemoveEmptyEntries);
 
                                     // Only "before=row" is understood as a third word; any other
-                                    // key makes ADD do nothing at all.
-                                    if (datapair[0].CompareTo("before") == 0)
+                                    // key, or "before=" without a row, makes ADD do nothing at all.
+                                    if (datapair.Length > 1 && datapair[0].CompareTo("before") == 0)
                                     {
                                         // A row name with a '.' would be split again inside the
                                         // handler and address the wrong row.
@@ -124,12 +124,13 @@ namespace PtDatatablePatcher
                             case "SET":
                                 for (int j = 2; j < words.Count(); j++)
                                 {
-                                    string[] datapair = words[j].Split(splittersE, StringSplitOptions.RemoveEmptyEntries);
+                                    string[] datapair = words[j].Split(splittersE);
 
-                                    // A pair like "field=" loses its value to RemoveEmptyEntries,
-                                    // so datapair[1] throws; SetString writes every value as a
-                                    // string whatever the column type.
-                                    databaseHandler.SetString(excludes[k] + "." + words[1] + "." + datapair[0], datapair[1]);
+                                    // A pair like "field=" sets an empty value and a word without
+                                    // '=' is skipped; SetString writes every value as a string
+                                    // whatever the column type.
+                                    if (datapair.Length > 1)
+                                        databaseHandler.SetString(excludes[k] + "." + words[1] + "." + datapair[0], datapair[1]);
                                 }
 
                                 break;
