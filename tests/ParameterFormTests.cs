@@ -52,6 +52,22 @@ namespace Tests
         }
 
         [Fact]
+        public void OkWithNoEnumEntrySelectedKeepsThatValueAndWritesTheOthers()
+        {
+            using (new EngineHost())
+            using (var parameters = new PtRcParamControl())
+            using (var form = new PtParameterForm())
+            {
+                form.OpenParameterForm(parameters, "width");
+                ((ComboBox)Input(form, "colour :")).SelectedIndex = -1;
+                Input(form, "value :").Text = "20.25";
+                Press(form, "Ok");
+                Assert.Equal(20.25, Value(parameters, "width", "value :"));
+                Assert.Equal(2, parameters.GetValueInt(parameters.IndexFromLabel("colour :")));
+            }
+        }
+
+        [Fact]
         public void CancelChangesNothing()
         {
             using (new EngineHost())
@@ -150,6 +166,11 @@ namespace Tests
                 Assert.Equal("cm", parameters.GetValueString(3));
                 parameters.SelectItem("unknown");
                 Assert.Equal(0, parameters.MaxTableItems);
+                // the table goes with the libraries
+                parameters.SelectItem("height");
+                parameters.FreeLibraries();
+                Assert.Equal(0, parameters.MaxTableItems);
+                Assert.Equal(PtParamTableType.CT_NONE, parameters.GetScreenInfo(0).type);
             }
         }
 

@@ -27,6 +27,9 @@ namespace ParamAccess
                 PtRcNative.Delete((void*)control);
             }
             this.runControl = null;
+            // The table belongs to the released libraries, so no entry is selected any more.
+            this.table = null;
+            this.maxTableEntries = 0;
             byte* data = this.currentData;
             if (data != null)
                 PtRcNative.PtRc_Free((void*)data);
@@ -156,8 +159,8 @@ namespace ParamAccess
         }
         public virtual unsafe void FreeLibraries()
         {
-            // Frees only the run control. The data buffer remains until Dispose, and Update and
-            // SelectItem do nothing while runControl is null.
+            // Frees only the run control and the table it owned. The data buffer remains until
+            // Dispose, and Update and SelectItem do nothing while runControl is null.
             RUN_CONTROL* control = this.runControl;
             if (control != null)
             {
@@ -165,6 +168,8 @@ namespace ParamAccess
                 PtRcNative.Delete((void*)control);
             }
             this.runControl = null;
+            this.table = null;
+            this.maxTableEntries = 0;
         }
 
         public virtual int MaxTableItems

@@ -88,7 +88,8 @@ namespace ParameterClientForm
             // use this.Controls to stay on the form itself.
             Control.ControlCollection Controls = this.Controls;
             // Clearing both lists lets the same form be reopened for another item without keeping
-            // old controls or elements.
+            // old controls or elements. The old controls are disposed, and with them their images.
+            foreach (Control control in Controls.Cast<Control>().ToArray()) control.Dispose();
             Controls.Clear();
             this.objectList.Clear();
 
@@ -511,10 +512,11 @@ namespace ParameterClientForm
                             // The list has the form "Name=HexCode,Name=HexCode,...". Only the part
                             // before '=' is shown, and the entry whose hex code equals the current
                             // value is preselected. For example, "Off=0,On=1,Auto=A" with value 10
-                            // selects index 2. If no entry carries '=', the raw value itself is
-                            // used as the index. If several codes match, the last one wins.
+                            // selects index 2; a value that matches no code selects nothing. If no
+                            // entry carries '=', the raw value itself is used as the index. If
+                            // several codes match, the last one wins.
                             string[] StringList = pInfo.stringList.Split(',');
-                            k = this.pControl.GetValueInt(i);
+                            k = pInfo.stringList.Contains("=") ? -1 : this.pControl.GetValueInt(i);
                             for (j = 0; j < StringList.Count(); j++)
                             {
                                 string[] dataList = StringList[j].Split('=');
@@ -884,6 +886,7 @@ namespace ParameterClientForm
                                 Bitmap pImage = (Bitmap)Image.FromFile(pInfo.stringList);
                                 pImage.MakeTransparent(Color.Pink);
                                 ((PictureBox)element.editObject).Image = pImage;
+                                ((PictureBox)element.editObject).Disposed += delegate { pImage.Dispose(); };
                                 pWidth = pImage.Width;
                                 pHeight = pImage.Height;
                             }
@@ -1155,8 +1158,9 @@ namespace ParameterClientForm
                                 // the table to map the chosen index back to its hex code. An entry
                                 // without '=', or with a code that fails to parse, writes the
                                 // index itself. This mirrors how the value was read when the form
-                                // was built.
+                                // was built. With no entry selected the value stays as it was.
                                 selectedIndex = ((ComboBox)pElement.editObject).SelectedIndex;
+                                if (selectedIndex < 0) break;
                                 PtParamScreenInfo pInfoComboBox = this.pControl.GetScreenInfo(pElement.tabelIndex);
                                 string[] StringList = pInfoComboBox.stringList.Split(',');
                                 if (selectedIndex < StringList.Count())
@@ -1250,9 +1254,8 @@ namespace ParameterClientForm
         }
 
         /// <summary>
-        /// Returns true and sets intValue only when the value passes the range check. Text that
-        /// does not parse counts as 0, which is accepted when 0 lies in the range or there is no
-        /// range. A range whose bounds do not parse rejects every value.
+        /// Returns true and sets intValue only when the value parses and passes the range check.
+        /// A range whose bounds do not parse rejects every value.
         /// </summary>
         private bool ConvertToInt(string text, string range, ref int intValue)
         {
@@ -1268,7 +1271,7 @@ namespace ParameterClientForm
             }
             catch (Exception eError)
             {
-                pValue = 0;
+                return false;
             }
 
             /* range check*/
@@ -1298,7 +1301,7 @@ namespace ParameterClientForm
         }
 
         /// <summary>
-        /// Value and bounds are all hex, so "0...FF" allows 0 to 255. Unparsable text counts as 0,
+        /// Value and bounds are all hex, so "0...FF" allows 0 to 255. Unparsable text is refused,
         /// as for integers.
         /// </summary>
         private bool ConvertToUInt(string text, string range, ref UInt32 intValue)
@@ -1315,7 +1318,7 @@ namespace ParameterClientForm
             }
             catch (Exception eError)
             {
-                pValue = 0x00;
+                return false;
             }
 
             /* range check*/
@@ -1344,7 +1347,7 @@ namespace ParameterClientForm
 
         /// <summary>
         /// Value and bounds are parsed with nfi, so "0.5...2.5" uses '.' as the decimal separator.
-        /// Unparsable text counts as 0.
+        /// Unparsable text is refused.
         /// </summary>
         private bool ConvertToDouble(string text, string range, ref double intValue)
         {
@@ -1360,7 +1363,7 @@ namespace ParameterClientForm
             }
             catch (Exception eError)
             {
-                pValue = 0;
+                return false;
             }
 
             /* range check*/
