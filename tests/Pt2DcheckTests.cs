@@ -107,6 +107,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ALineWithoutANameBeforeItsEqualSignIsAFaultyLine()
+        {
+            using (var app = new CheckApp())
+            {
+                string faulty = app.Text.Replace("scale = 0.5", "scale = 0.5\r\n    = 5");
+                app.Content.Clear().Append(faulty);
+                app.Press("Änderungen übernehmen");
+                Assert.Equal(9, TestFolder.Field<int>(app.Editor, "lineWithError"));
+                Assert.Equal(PtNodeTyp.PT_NODE_RELATION, app.View.RunControl.GetTypOfItem("scale"));
+                Assert.Equal(PtNodeTyp.PT_NODE_NONE, app.View.RunControl.GetTypOfItem("width"));
+            }
+        }
+
+        [Fact]
+        public void AParameterChangeRefusesTextThatIsNoNumber()
+        {
+            using (var app = new CheckApp())
+            {
+                var parameters = TestFolder.Field<ParamAccess.PtRcParamControl>(app.Form, "paramControl");
+                new ChangeParameterInRuntime().ChangeParameter(parameters, "width", "value :", "abc", false);
+                Assert.Equal("12.500", app.Measure().ResultItems[0].Text);
+            }
+        }
+
+        [Fact]
         public void EachMeasurementShowsInTheResultWindowWhoseMessageClosesIt()
         {
             using (var app = new CheckApp())
@@ -174,6 +199,68 @@ namespace Tests
                 Assert.Equal("F\r\n{\r\n        .a = 1\r\n}\r\n", content.ToString());
                 TestFolder.Call(editor, "FormatText");
                 Assert.Equal("F\r\n{\r\n        .a = 1\r\n}\r\n", content.ToString());
+            }
+        }
+
+        static void Type(EditorForm editor, string keys)
+        {
+            foreach (char key in keys)
+                TestFolder.Call(editor, "OnKeyPress", new KeyPressEventArgs(key));
+        }
+
+        static void PlaceCursor(EditorForm editor, int x, int y)
+        {
+            object cursor = TestFolder.Field<object>(editor, "tCursor");
+            cursor.GetType().GetField("textPosition").SetValue(cursor, new Point(x, y));
+        }
+
+        [Fact]
+        public void AClosingBraceOutdentsItsLineAndTheCursorStaysBehindIt()
+        {
+            using (var editor = new EditorForm())
+            {
+                TestFolder.Field<StringBuilder>(editor, "content").Append("F\r\n{\r\n    a\r\n    \r\n");
+                PlaceCursor(editor, 4, 3);
+                Type(editor, "}x");
+                Assert.Equal("F\r\n{\r\n    a\r\n}x\r\n", TestFolder.Field<StringBuilder>(editor, "content").ToString());
+            }
+        }
+
+        [Fact]
+        public void WithoutATipFileTheEditorPaintsAndItsEmptyListTakesADoubleClick()
+        {
+            using (var folder = new TestFolder())
+            using (var editor = new EditorForm())
+            using (var bitmap = new Bitmap(200, 200))
+            using (var graphics = Graphics.FromImage(bitmap))
+            {
+                editor.SetLanguage(PtScriptLanguageCode.LCODE_DE, PtLanguageCode.LCODE_DE, folder.Path);
+                TestFolder.Field<StringBuilder>(editor, "content").Append("x = \r\n");
+                TestFolder.Call(editor, "OnPaint", new PaintEventArgs(graphics, new Rectangle(0, 0, 200, 200)));
+                PlaceCursor(editor, 4, 0);
+                Type(editor, "A");
+                var list = TestFolder.Field<ListBox>(editor, "listBox");
+                Assert.Empty(list.Items);
+                editor.ListBoxSelectEvent(list, null);
+                Assert.Equal("x = A\r\n", TestFolder.Field<StringBuilder>(editor, "content").ToString());
+            }
+        }
+
+        [Fact]
+        public void TheTipOfAFunctionSkipsTipEntriesWithoutADollar()
+        {
+            using (var folder = new TestFolder())
+            using (var editor = new EditorForm())
+            {
+                File.WriteAllText(Path.Combine(folder.Path, "functips_de_de.txt"), "#no function\n#Abs$absolute value~\nx=Abs(y);the size of y\n");
+                editor.SetLanguage(PtScriptLanguageCode.LCODE_DE, PtLanguageCode.LCODE_DE, folder.Path);
+                TestFolder.Field<StringBuilder>(editor, "content").Append("x = \r\n");
+                PlaceCursor(editor, 4, 0);
+                Type(editor, "A");
+                Assert.Equal("Abs", TestFolder.Field<ListBox>(editor, "listBox").SelectedItem);
+                editor.ListBoxTipTimer(null, null);
+                editor.ListBoxTipTimer(null, null);
+                Assert.StartsWith("absolute value\r\nx=Abs(y);the size of y", TestFolder.Field<TextBox>(editor, "toolTipBox").Text);
             }
         }
 

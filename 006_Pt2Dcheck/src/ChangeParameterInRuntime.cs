@@ -80,7 +80,8 @@ namespace Pt2Dcheck
     }
 
     /// <summary>
-    /// Text is cut at the first '.' or ',', so "12.7" gives 12 with no rounding.
+    /// Text is cut at the first '.' or ',', so "12.7" gives 12 with no rounding. Text that does not
+    /// parse, such as an empty one, is refused.
     /// </summary>
     private bool ConvertToInt(string text, string range, ref int intValue)
     {
@@ -100,6 +101,7 @@ namespace Pt2Dcheck
       }
       catch (Exception)
       {
+        return false;
       }
       // The range has the form "min...max" with an optional space and trailing text: "0...255 px"
       // splits into "0", "255" and "px". Both bounds are inclusive. A space before the dots leaves
@@ -147,6 +149,7 @@ namespace Pt2Dcheck
       }
       catch (Exception)
       {
+        return false;
       }
       if (range.Contains(trenner))
       {
@@ -187,6 +190,7 @@ namespace Pt2Dcheck
       }
       catch (Exception)
       {
+        return false;
       }
 
       if (range.Contains(trenner))

@@ -35,9 +35,10 @@ namespace Pt2Dcheck
         private Size charField;
 
         private string[] varList;
-        private ToolTipStruct[] toolTipList;
+        // Empty until a tip file is read, so highlighting and completion work without one.
+        private ToolTipStruct[] toolTipList = new ToolTipStruct[0];
         private int toolTipTimerTick;
-        private string[] funcTab;
+        private string[] funcTab = new string[0];
 
         private string[] extTab_de = { "wert", "x", "y", "punkt", "r", "gerade",
                 "kreis", "daten", "tabelle", "winkel", "string", "vektor", "a", "b",
@@ -104,8 +105,10 @@ namespace Pt2Dcheck
             // The width of one cell is the difference between eleven and one measured characters,
             // divided by ten. This cancels the padding MeasureString adds. For example, 14.4 and
             // 94.4 give (94.4 - 14.4) / 10 + 1 = 9 pixels.
-            SizeF sf1 = CreateGraphics().MeasureString("H", font);
-            SizeF sf2 = CreateGraphics().MeasureString("H0123456789", font);
+            Graphics measureGraph = CreateGraphics();
+            SizeF sf1 = measureGraph.MeasureString("H", font);
+            SizeF sf2 = measureGraph.MeasureString("H0123456789", font);
+            measureGraph.Dispose();
             incX = (int) ((sf2.Width - sf1.Width) / 10) + 1;
             incY = font.Height + 2;
             charField = new Size(incX, incY);
@@ -635,7 +638,7 @@ namespace Pt2Dcheck
             AdjustScrollSizeToVisibleLines();
             // Paints synchronously on a fresh Graphics instead of invalidating, so the new text is
             // visible before this method returns.
-            OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+            using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
             undoList.Clear();
             undoList.Add(content.ToString());
             undoIndex = 0;
@@ -854,8 +857,9 @@ namespace Pt2Dcheck
                     count = lInfo.length + 1 - charNumber;
                 }
                 // Takes length + 1 characters so the copy ends with the line's '\r'. The markers
-                // rely on that extra character.
-                sbLine.Append(content.ToString(lInfo.start, lInfo.length + 1));
+                // rely on that extra character. An '@' of the text is held as '\x01' meanwhile, so
+                // only the markers start with '@'.
+                sbLine.Append(content.ToString(lInfo.start, lInfo.length + 1).Replace('@', '\x01'));
                 if (!MarkComments(sbLine)) {
                     MarkStrings(sbLine);
                     MarkLocalVars(sbLine);
@@ -883,7 +887,7 @@ namespace Pt2Dcheck
                     }
                     else {
                         if (k >= charNumber && cCount < count) {
-                            tmpl = sbLine.ToString(i, 1);
+                            tmpl = sbLine.ToString(i, 1).Replace('\x01', '@');
                             if (graphic != null && font != null) {
                                 zielpos = startPos;
                                 zielpos.X += AutoScrollPosition.X + k * incX;
@@ -1192,12 +1196,14 @@ namespace Pt2Dcheck
                         if (tCursor.currPosition.Y != tCursor.stopRange.Y) {
                             lineStop = Math.Max(tCursor.stopRange.Y, tCursor.currPosition.Y);
                         }
+                        Graphics dragGraph = CreateGraphics();
                         GetLineInfo(lineStart, ref lInfo, true);
                         for (lastLine = lineStart; lastLine <= lineStop; lastLine++) {
                             if (lInfo.index >= 0) {
-                                RedisplayLine(CreateGraphics(), lastLine, 0, -1, ClientRectangle, true);
+                                RedisplayLine(dragGraph, lastLine, 0, -1, ClientRectangle, true);
                             } 
                         }
+                        dragGraph.Dispose();
                         tCursor.currPosition = tCursor.stopRange;
                         tCursor.textPosition = tCursor.stopRange;
                     }
@@ -1308,7 +1314,7 @@ namespace Pt2Dcheck
                             if (tPos >= 0) {
                                 content.Remove(tPos, 1);
                             }
-                            RedisplayLine(CreateGraphics(), tCursor.textPosition.Y, 0, -1,
+                            using (Graphics lineGraph = CreateGraphics()) RedisplayLine(lineGraph, tCursor.textPosition.Y, 0, -1,
                                     ClientRectangle, true);
                         }
                         else {
@@ -1320,7 +1326,7 @@ namespace Pt2Dcheck
                             if (tPos > 0) {
                                 content.Remove(tPos - 1, 2);
                             }
-                            OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+                            using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
                         }
                     }
                     doInvalidate = true;
@@ -1340,12 +1346,12 @@ namespace Pt2Dcheck
                         // next line onto this one.
                         if (content[lInfo.start + tCursor.textPosition.X] != '\r') {
                             content.Remove(lInfo.start + tCursor.textPosition.X, 1);
-                            RedisplayLine(CreateGraphics(), tCursor.textPosition.Y, 0, -1,
+                            using (Graphics lineGraph = CreateGraphics()) RedisplayLine(lineGraph, tCursor.textPosition.Y, 0, -1,
                                     ClientRectangle, true);
                         }
                         else {
                             content.Remove(lInfo.start + tCursor.textPosition.X, 2);
-                            OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+                            using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
                         }
                     }
                     doInvalidate = true;
@@ -1379,7 +1385,7 @@ namespace Pt2Dcheck
 
                 tCursor.stopRange = tCursor.startRange;
                 while (minY <= maxY) {
-                    RedisplayLine(CreateGraphics(), minY++, 0, -1, ClientRectangle, true);
+                    using (Graphics lineGraph = CreateGraphics()) RedisplayLine(lineGraph, minY++, 0, -1, ClientRectangle, true);
                 }
             }
             DrawScreenPositionOfCursor();
@@ -1421,7 +1427,6 @@ namespace Pt2Dcheck
                             while (lInfo.index >= 0) {
                                 RedisplayLine(zielGraph, posY++, 0, -1, ClientRectangle, true);
                             }
-                            zielGraph.Dispose();
                             tCursor.textPosition.X = 0;
                             tCursor.textPosition.Y++;
                             GetLineInfo(tCursor.textPosition.Y, ref lInfo, true);
@@ -1432,6 +1437,7 @@ namespace Pt2Dcheck
                             }
                             ContentChanged();
                         }
+                        zielGraph.Dispose();
                     }
                 }
                 else {
@@ -1507,8 +1513,11 @@ namespace Pt2Dcheck
                                     RedisplayLine(zielGraph, posY, 0, -1, ClientRectangle, true);
                                 }
                                 else {
+                                    int typedLength = lInfo.length + 1;
                                     FormatText();
                                     GetLineInfo(posY, ref lInfo, true);
+                                    // The indentation before the cursor may have changed.
+                                    tCursor.textPosition.X += lInfo.length - typedLength;
                                     while (lInfo.index >= 0) {
                                         RedisplayLine(zielGraph, posY++, 0, -1, ClientRectangle, true);
                                     }
@@ -1543,7 +1552,7 @@ namespace Pt2Dcheck
 
                 tCursor.stopRange = tCursor.startRange;
                 while (minY <= maxY) {
-                    RedisplayLine(CreateGraphics(), minY++, 0, -1, ClientRectangle, true);
+                    using (Graphics lineGraph = CreateGraphics()) RedisplayLine(lineGraph, minY++, 0, -1, ClientRectangle, true);
                 }
             }
         }
@@ -1620,6 +1629,9 @@ namespace Pt2Dcheck
 
         public void ListBoxSelectEvent(object sender, MouseEventArgs e)
         {
+            if (((ListBox)sender).SelectedItem == null) {
+                return;
+            }
             string selectedText = (((ListBox)sender).SelectedItem).ToString();
 
             toolTipBox.Visible = false;
@@ -1725,7 +1737,7 @@ namespace Pt2Dcheck
                 string selectedText = (listBox.SelectedItem).ToString();
 
                 for (int i = 0; i < toolTipList.Count(); i++) {
-                    if (selectedText.CompareTo(toolTipList[i].key.Trim()) == 0) {
+                    if (toolTipList[i] != null && selectedText.CompareTo(toolTipList[i].key.Trim()) == 0) {
                         StringBuilder sb = new StringBuilder();
                         sb.Append(toolTipList[i].description + "\r\n");
                         if (toolTipList[i].functionInfos != null) {
@@ -1849,7 +1861,7 @@ namespace Pt2Dcheck
                 ContentChanged();
             }
             AdjustScrollSizeToVisibleLines();
-            OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+            using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
         }
 
         /// <summary>
@@ -1887,7 +1899,7 @@ namespace Pt2Dcheck
                             tCursor.stopRange = tCursor.startRange;
                             FormatText();
                             AdjustScrollSizeToVisibleLines();
-                            OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+                            using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
                             GetLineInfo(tCursor.textPosition.Y, ref lInfo, true);
                             if (lInfo.start != -1) {
                                 if (tCursor.textPosition.X > lInfo.length) {
@@ -1932,7 +1944,7 @@ namespace Pt2Dcheck
                             tCursor.stopRange = tCursor.startRange;
                             FormatText();
                             AdjustScrollSizeToVisibleLines();
-                            OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+                            using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
                             GetLineInfo(tCursor.textPosition.Y, ref lInfo, true);
                             if (lInfo.start != -1) {
                                 if (tCursor.textPosition.X > lInfo.length) {
@@ -1982,7 +1994,7 @@ namespace Pt2Dcheck
             }
             ContentChanged();
             FormatText();
-            OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+            using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
             GetLineInfo(tCursor.textPosition.Y, ref lInfo, true);
             if (lInfo.start != -1) {
                 if (tCursor.textPosition.X > lInfo.length) {
@@ -2097,8 +2109,13 @@ namespace Pt2Dcheck
                             itemString = lines[i].Substring(strSplit[0].Length + 1);
                             itemString = itemString.Trim();
                             // A name without a leading dot is an assignment item. A dotted name is
-                            // a parameter of the most recent itemName.
-                            if (entryName[0] != '.') {
+                            // a parameter of the most recent itemName. A line without a name before
+                            // the '=' or '~' is faulty.
+                            if (entryName.Length == 0) {
+                                lineWithError = i;
+                                itemCnt = 0;
+                            }
+                            else if (entryName[0] != '.') {
                                 itemName = entryName; 
                                 itemTyp = PtNodeTyp.PT_NODE_RELATION;
                             }
@@ -2309,16 +2326,15 @@ namespace Pt2Dcheck
                 // Centres the faulty line vertically. The AutoScrollPosition setter takes positive
                 // offsets.
                 AutoScrollPosition = new Point(0, yPos - ClientRectangle.Height / 2);
-                OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+                using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
             }
             return (itemCnt == 1);
         }
 
         /// <summary>
         /// Parses text and accepts it only if it lies within a range given as "from...to", for
-        /// example "0...255". Without "..." in range any value is accepted. Unparsable text is
-        /// checked as 0, and an unparsable range rejects the value. intValue is only written on
-        /// success.
+        /// example "0...255". Without "..." in range any value is accepted. Unparsable text and an
+        /// unparsable range reject the value. intValue is only written on success.
         /// </summary>
         private bool ConvertToInt(string text, string range, ref int intValue)
         {
@@ -2331,6 +2347,7 @@ namespace Pt2Dcheck
                 intVal = Int32.Parse(text);
             }
             catch (Exception) {
+                return false;
             }
             if (range.Contains("...")) {
                 strSplit = range.Split(strSplitter, StringSplitOptions.None);
@@ -2364,6 +2381,7 @@ namespace Pt2Dcheck
                 intVal = UInt32.Parse(text);
             }
             catch (Exception) {
+                return false;
             }
             if (range.Contains("...")) {
                 strSplit = range.Split(strSplitter, StringSplitOptions.None);
@@ -2397,6 +2415,7 @@ namespace Pt2Dcheck
                 intVal = Double.Parse(text, nfi);
             }
             catch (Exception) {
+                return false;
             }
             if (range.Contains("...")) {
                 strSplit = range.Split(strSplitter, StringSplitOptions.None);
@@ -2581,10 +2600,14 @@ namespace Pt2Dcheck
 
         /// <summary>
         /// Records a snapshot after an edit. Redo states after the current one are discarded, and
-        /// at most 100 snapshots are kept, dropping the oldest.
+        /// at most 100 snapshots are kept, dropping the oldest. A call without a change, as after a
+        /// copy, records nothing and keeps the redo states.
         /// </summary>
         public void ContentChanged()
         {
+            if (undoIndex < undoList.Count && undoList[undoIndex] == content.ToString()) {
+                return;
+            }
             if (undoIndex < undoList.Count - 1) {
                 undoList.RemoveRange(undoIndex + 1, undoList.Count - 1 - undoIndex);
             }
@@ -2616,7 +2639,7 @@ namespace Pt2Dcheck
                 GetLineInfo(tCursor.textPosition.Y, ref lInfo, true);
                 tCursor.textPosition.X = lInfo.length;
                 AdjustScrollSizeToVisibleLines();
-                OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+                using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
             }
         }
 
@@ -2637,7 +2660,7 @@ namespace Pt2Dcheck
                 GetLineInfo(tCursor.textPosition.Y, ref lInfo, true);
                 tCursor.textPosition.X = lInfo.length;
                 AdjustScrollSizeToVisibleLines();
-                OnPaint(new PaintEventArgs(CreateGraphics(), ClientRectangle));
+                using (Graphics paintGraph = CreateGraphics()) OnPaint(new PaintEventArgs(paintGraph, ClientRectangle));
             }
         }
 

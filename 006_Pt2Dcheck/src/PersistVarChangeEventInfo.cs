@@ -36,9 +36,12 @@ namespace Pt2Dcheck
 			try
 			{
 
-				Stream openFileStream = File.OpenRead(vcePath);
-				vceInfo = (VarChangeEventInfo)bFormatter.Deserialize(openFileStream);
-				openFileStream.Close();
+				using (Stream openFileStream = File.OpenRead(vcePath))
+					vceInfo = (VarChangeEventInfo)bFormatter.Deserialize(openFileStream);
+			}
+			catch (System.Runtime.Serialization.SerializationException )
+			{
+				// a corrupt file or one of another version : the defaults stay
 			}
 			catch (FileNotFoundException )
 			{

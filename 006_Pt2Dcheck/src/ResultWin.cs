@@ -33,6 +33,7 @@ namespace Pt2Dcheck
     private float incX;
     private float incX08;
     private Brush[] brushTab = null;
+    private int fontParameter;
 
 
     private System.ComponentModel.IContainer components;
@@ -167,9 +168,16 @@ namespace Pt2Dcheck
         int color = result.ResultItems[i].GetParam(0);
         if (i == 0)
         {
-          if ((font10 == null) || result.ResultItems[i].GetParam(2) != font10.Size)
+          // The fonts are made again only when the raw parameter changes, and the old ones go.
+          if ((font10 == null) || result.ResultItems[i].GetParam(2) != fontParameter)
           {
             int fontsize = result.ResultItems[i].GetParam(2);
+            fontParameter = fontsize;
+            if (font10 != null)
+            {
+              font10.Dispose();
+              font08.Dispose();
+            }
             // The small font is taken from the unmasked value, before the clamp.
             int fontsize08 = (int)(fontsize * 0.8);
             int fontStyle = fontsize & 1;
@@ -261,11 +269,17 @@ namespace Pt2Dcheck
     /// </summary>
     protected override void Dispose( bool disposing )
     {
-      if( disposing && (components != null) )
+      if( disposing )
       {
-        font10.Dispose();
-        font08.Dispose();
-        components.Dispose();
+        if (font10 != null)
+        {
+          font10.Dispose();
+          font08.Dispose();
+        }
+        foreach (Brush brush in brushTab)
+          brush.Dispose();
+        if (components != null)
+          components.Dispose();
       }
       base.Dispose( disposing );
     }

@@ -47,8 +47,8 @@ namespace Pt2Dcheck
         new i18TextTable("öffnenToolStripMenuItem","Öffnen",                                                    "Prüfplan laden"),
         new i18TextTable("sichernToolStripMenuItem","Sichern",                                                  "Prüfplan sichern"),
         new i18TextTable("sichernAlsToolStripMenuItem","Sichern als ...",                                       "Prüfplan unter anderem Namen speichern"),
-        new i18TextTable("importUnterprogrammToolStripMenuItem","Import Unterprogramm",                         "Unterprogramm sichern"),
-        new i18TextTable("exportUnterprogrammToolStripMenuItem","Export Unterprogramm",                         "Unterprogramm laden"),
+        new i18TextTable("importUnterprogrammToolStripMenuItem","Import Unterprogramm",                         "Unterprogramm laden"),
+        new i18TextTable("exportUnterprogrammToolStripMenuItem","Export Unterprogramm",                         "Unterprogramm sichern"),
         new i18TextTable("importBildToolStripMenuItem","Import Bild",                                           "Bild aus Datei laden"),
         new i18TextTable("exportBildToolStripMenuItem","Export Bild",                                           "Bild in Datei speichern"),
         new i18TextTable("neuToolStripMenuItem","Neu",                                                          "neuen Prüfschritt anlegen"),
@@ -349,9 +349,7 @@ namespace Pt2Dcheck
         new i18TextTable("",                 "",                                                                    "")
         };
     /// <summary>
-    /// Spanish table. It has no row for spanischToolStripMenuItem. With LCspain, GetI18Text and
-    /// GetI18ToolTip return an empty string for that identifier, and GetI18NameID returns an
-    /// unknown caption unchanged.
+    /// Spanish table.
     /// </summary>
     public i18TextTable[] esText = 
         { 
@@ -390,6 +388,7 @@ namespace Pt2Dcheck
         new i18TextTable("deutschToolStripMenuItem","alemán",                                                     ""),
         new i18TextTable("englischToolStripMenuItem","inglés",                                                     ""),
         new i18TextTable("französischToolStripMenuItem","francés",                                                 ""),
+        new i18TextTable("spanischToolStripMenuItem","español",                                                    ""),
 
         new i18TextTable("neueKameraMenuItem","cámara",""),
         new i18TextTable("neueVerküpfungMenuItem","expresión",""),
