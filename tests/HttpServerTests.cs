@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using System.Net;
 using System.Net.Sockets;
@@ -64,6 +66,17 @@ namespace Tests
                 Get(prefix + "?variable=set&type=asString&name=label&text=part&format=json");
                 Assert.Equal("{\"error\":\"0\",\"type\":\"asString\",\"text\":\"part\"}", Get(prefix + "?variable=get&type=asString&name=label&format=json"));
                 Assert.Equal("{\"error\":\"0\",\"type\":\"asString\",\"text\":\"2.5\"}", Get(prefix + "?evaluate=gain&format=json"));
+                // a failed request is answered with its error
+                Assert.Equal("{\"error\":\"1\",\"type\":\"empty\"}", Get(prefix + "?variable=get&name=gain&format=json"));
+                // a dotted value means the same on a machine with a decimal comma
+                CultureInfo culture = CultureInfo.DefaultThreadCurrentCulture;
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Get(prefix + "?variable=set&type=asValue&name=gain&value=0.75&format=json");
+                    Assert.Equal("{\"error\":\"0\",\"type\":\"asValue\",\"value\":\"0.75\"}", Get(prefix + "?variable=get&type=asValue&name=gain&format=json"));
+                }
+                finally { CultureInfo.DefaultThreadCurrentCulture = culture; }
             }
         }
 
@@ -74,8 +87,13 @@ namespace Tests
             using (ServingHost(out prefix))
             {
                 DateTime start = DateTime.Now;
-                Assert.Equal("{\"result\":\"0\",\"ppName\":\"\",\"resultList\":[]}", Get(prefix + "?get=resultItems&intervall=300&format=json"));
-                Assert.True(DateTime.Now - start >= TimeSpan.FromMilliseconds(300));
+                Task<string> poll = Task.Run(() => new WebClient().DownloadString(prefix + "?get=resultItems&intervall=2000&format=json"));
+                Thread.Sleep(300);
+                // other requests are answered meanwhile
+                Assert.Equal("{\"error\":\"0\",\"type\":\"empty\"}", Get(prefix + "?variable=set&type=asValue&name=gain&value=1&format=json"));
+                Assert.False(poll.IsCompleted);
+                Assert.Equal("{\"result\":\"0\",\"ppName\":\"\",\"resultList\":[]}", poll.Result);
+                Assert.True(DateTime.Now - start >= TimeSpan.FromMilliseconds(2000));
             }
         }
 
@@ -98,7 +116,7 @@ namespace Tests
         public void TheProjectSiteIsServed()
         {
             string prefix;
-            using (ServingHost(out prefix))
+            using (var host = ServingHost(out prefix))
             {
                 Assert.Contains("new Worker(\"worker.js\")", Get(prefix + "index.html"));
                 Assert.Contains("function poll()", Get(prefix + "worker.js"));
@@ -106,6 +124,23 @@ namespace Tests
                 byte[] png = Request(c => c.DownloadDataTaskAsync(prefix + "Resources/logo.png"));
                 using (var image = new System.Drawing.Bitmap(new System.IO.MemoryStream(png)))
                     Assert.Equal(48, image.Width);
+                // without the site folder its pages say so, and the interface goes on serving
+                System.IO.Directory.Delete(System.IO.Path.Combine(host.Folder.Path, "Projects", "Demo", "Site"), true);
+                Assert.Contains("index.html", Get(prefix + "index.html"));
+                Assert.Contains("<h1>Http interface pt2Dcheck</h1>", Get(prefix + "help.html"));
+            }
+        }
+
+        [Fact]
+        public void AfterStopAndStartTheInterfaceServesAgain()
+        {
+            string prefix;
+            using (var host = ServingHost(out prefix))
+            {
+                host.View.Stop();
+                host.View.Start();
+                Assert.True(TestFolder.PumpUntil(() => host.Inits.Count == 2));
+                Assert.Contains("\"name\":\"width\"", Get(prefix + "?action=grab&format=json"));
             }
         }
     }

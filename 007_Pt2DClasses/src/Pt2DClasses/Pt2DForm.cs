@@ -305,6 +305,9 @@ namespace Pt2DClasses
          {
             httpServer.Dispose();
          }
+         // A later Start initialises again and makes a new server.
+         httpServer = null;
+         deviceInitDone = false;
       }
       [Browsable(true), EditorBrowsable(EditorBrowsableState.Always), Description("name of project"), Category("Behavior"), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
       public string ProjectName
@@ -425,7 +428,7 @@ namespace Pt2DClasses
             paintRect.X = (onPaintRect.Left > dx - hScroll) ? onPaintRect.Left : dx - hScroll;
             paintRect.Y = onPaintRect.Top;
             paintRect.Width = onPaintRect.Right - paintRect.Left;
-            paintRect.Height = (onPaintRect.Bottom < dy - vScroll) ? onPaintRect.Bottom : dy - vScroll;
+            paintRect.Height = ((onPaintRect.Bottom < dy - vScroll) ? onPaintRect.Bottom : dy - vScroll) - paintRect.Top;
             g.FillRectangle(brushBlanc, paintRect);
             deltaL = 19 - (20 + paintRect.Top + vScroll) % 20;
             for (int y = paintRect.Top + deltaL; y <= paintRect.Bottom; y += 20)
@@ -464,7 +467,7 @@ namespace Pt2DClasses
             paintRect.X = (onPaintRect.Left > dx - hScroll) ? onPaintRect.Left : dx - hScroll;
             paintRect.Y = onPaintRect.Top;
             paintRect.Width = onPaintRect.Right - paintRect.Left;
-            paintRect.Height = (onPaintRect.Bottom < dy - vScroll) ? onPaintRect.Bottom : dy - vScroll;
+            paintRect.Height = ((onPaintRect.Bottom < dy - vScroll) ? onPaintRect.Bottom : dy - vScroll) - paintRect.Top;
             g.FillRectangle(brushBlanc, paintRect);
             deltaL = 19 - (20 + paintRect.Top + vScroll) % 20;
             for (int y = paintRect.Top + deltaL; y <= paintRect.Bottom; y += 20)
@@ -478,6 +481,8 @@ namespace Pt2DClasses
                g.DrawLine(penSnap, x, paintRect.Top, x, paintRect.Bottom);
             }
          }
+         penSnap.Dispose();
+         brushBlanc.Dispose();
 
          if (ptRunControl != null && initDone)
          { 
@@ -923,6 +928,11 @@ namespace Pt2DClasses
             timer1.Enabled = false;
             ptRunControl.ReleaseObject();
             ptRunControl = null;
+            if (httpServer != null)
+            {
+               httpServer.Dispose();
+               httpServer = null;
+            }
          }
          base.Dispose(disposing);
       }

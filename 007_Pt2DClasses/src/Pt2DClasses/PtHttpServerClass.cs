@@ -110,6 +110,8 @@ namespace Pt2DClasses
 				lock (syncObjekt)
 				{
 						resultImage = new MemoryStream();
+						// A new object each time: a reader keeps the complete one it took.
+						resultEvent = new HttpResultArgs();
 						
 						currentPicture.Save(resultImage, System.Drawing.Imaging.ImageFormat.Jpeg);
 					
@@ -164,6 +166,9 @@ namespace Pt2DClasses
 				HttpRunMode runMode = HttpRunMode.RunMode_Setup;
 
 				try { 
+				// The next request is accepted at once, so a long poll or a failure here does not
+				// hold up the others.
+				_listener.BeginGetContext(new AsyncCallback(this.GetContextCallback), null);
 				HttpListenerContext context = _listener.EndGetContext(result);							
 				HttpListenerRequest request = context.Request;
 				HttpListenerResponse response = context.Response;
@@ -231,7 +236,7 @@ namespace Pt2DClasses
 								index = sr.ReadToEnd();
 								sr.Close();
 						}
-						catch (FileNotFoundException ex) { index = ex.Message; }
+						catch (IOException ex) { index = ex.Message; }
 
 						try
 						{
@@ -258,7 +263,7 @@ namespace Pt2DClasses
 								worker = sr.ReadToEnd();
 								sr.Close();
 						}
-						catch (FileNotFoundException ex) { worker = ex.Message; ; }
+						catch (IOException ex) { worker = ex.Message; ; }
 
 						try
 						{
@@ -288,6 +293,7 @@ namespace Pt2DClasses
 										response.ContentLength64 = resultImage.Length;
 										response.OutputStream.Write(resultImage.GetBuffer(), 0, (int)resultImage.Length);
 										response.OutputStream.Flush();
+										response.OutputStream.Close();
 							}
 						}
 				}
@@ -304,6 +310,7 @@ namespace Pt2DClasses
 						{
 								MemoryStream pictureStream = new MemoryStream();
 								b.Save(pictureStream, System.Drawing.Imaging.ImageFormat.Png);
+								b.Dispose();
 
 								try
 								{
@@ -311,6 +318,7 @@ namespace Pt2DClasses
 										response.ContentLength64 = pictureStream.Length;
 										response.OutputStream.Write(pictureStream.GetBuffer(), 0, (int)pictureStream.Length);
 										response.OutputStream.Flush();
+										response.OutputStream.Close();
 								}
 								catch (InvalidOperationException ex1) { }
 						}
@@ -394,6 +402,7 @@ namespace Pt2DClasses
 											try
 											{
 													intervall = Int32.Parse(request.QueryString[key]);
+													if (intervall < 0) intervall = 5000;
 											}
 											catch (Exception ep)
 											{
@@ -415,7 +424,7 @@ namespace Pt2DClasses
 								{
 										try
 										{
-											value = Double.Parse(request.QueryString[key]);
+											value = Double.Parse(request.QueryString[key], System.Globalization.CultureInfo.InvariantCulture);
 										}
 										catch(Exception ep)
 										{
@@ -467,8 +476,8 @@ namespace Pt2DClasses
 							break;
 				}
 				
-				// no wait results send actionResult
-				if (actionResult.Error == 0 && needResults == false)
+				// no wait results send actionResult, also the error of a failed action
+				if (actionType != HttpActionType.Action_None && needResults == false)
 				{
 					if (outputFormat == 0)
 					{
@@ -506,7 +515,7 @@ namespace Pt2DClasses
 								case HttpVarType.VarType_Value:
 									AddKeyValuePair(sb, "type", "asValue");
 									sb.Append(",");
-									AddKeyValuePair(sb, "value", actionResult.Value.ToString());
+									AddKeyValuePair(sb, "value", actionResult.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 									break;
 								case HttpVarType.VarType_String:
 									AddKeyValuePair(sb, "type", "asString");
@@ -538,7 +547,7 @@ namespace Pt2DClasses
 					if (syncEvent.WaitForEvent(intervall))
 					{
 						syncEvent.ResetEvent();
-						resultList = resultEvent;
+						lock (syncObjekt) resultList = resultEvent;
 					}
 					else
 					{
@@ -599,9 +608,9 @@ namespace Pt2DClasses
 								sb.Append(",");
 								AddKeyValuePair(sb, "attr", item.attr.ToString());
 								sb.Append(",");
-								AddKeyValuePair(sb, "userval1", item.userval1.ToString());
+								AddKeyValuePair(sb, "userval1", item.userval1.ToString(System.Globalization.CultureInfo.InvariantCulture));
 								sb.Append(",");
-								AddKeyValuePair(sb, "userval2", item.userval2.ToString());
+								AddKeyValuePair(sb, "userval2", item.userval2.ToString(System.Globalization.CultureInfo.InvariantCulture));
 								sb.Append("}");
 							}
 						}
@@ -624,8 +633,6 @@ namespace Pt2DClasses
 					}
 					
 				}
-
-				_listener.BeginGetContext(new AsyncCallback(this.GetContextCallback), null);
 			}
 			catch (Exception ex) 
 			{

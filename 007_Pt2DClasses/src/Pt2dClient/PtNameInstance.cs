@@ -284,13 +284,15 @@ namespace Pt2dClient
         {
             if ((HandlePtNameList != IntPtr.Zero) && (HandlePtNameElement != IntPtr.Zero))
             {
-                if (HandlePtNameElement != IntPtr.Zero)
-                    ReleaseNameElement(HandlePtNameElement);
+                IntPtr oldElement = HandlePtNameElement;
                 // Before the first element the current handle becomes zero. From then on only
-                // First, Last, Index or Current set a position again.
-                HandlePtNameElement = Previous(HandlePtNameElement);
+                // First, Last, Index or Current set a position again. The old element is
+                // released only after the runtime has used it.
+                HandlePtNameElement = Previous(oldElement);
                 if (HandlePtNameElement != IntPtr.Zero)
                     DuplicateNameElement(HandlePtNameElement);
+                if (oldElement != IntPtr.Zero)
+                    ReleaseNameElement(oldElement);
             }
             else
             {
@@ -311,14 +313,15 @@ namespace Pt2dClient
         {
             if ((HandlePtNameList != IntPtr.Zero) && (HandlePtNameElement != IntPtr.Zero))
             {
-                if (HandlePtNameElement != IntPtr.Zero)
-                    ReleaseNameElement(HandlePtNameElement);
+                IntPtr oldElement = HandlePtNameElement;
                 // Past the last element the current handle becomes zero. After that, Next and
                 // Previous both return false, and only First, Last, Index or Current can set a
-                // position again.
-                HandlePtNameElement = Next(HandlePtNameElement);
+                // position again. The old element is released only after the runtime has used it.
+                HandlePtNameElement = Next(oldElement);
                 if (HandlePtNameElement != IntPtr.Zero)
                     DuplicateNameElement(HandlePtNameElement);
+                if (oldElement != IntPtr.Zero)
+                    ReleaseNameElement(oldElement);
             }
             else
             {
