@@ -92,8 +92,10 @@ public class DatabaseXML
         {
             dataTable.ReadXml(str + ".xml");
             // Find searches by the table's primary key, so the file must define one. The key
-            // string is converted to the key column's type.
-            DataRow dataRow = dataTable.Rows.Find(value2);
+            // string is converted to the key column's type. When Find throws for either, the row
+            // counts as missing; the file was read.
+            DataRow dataRow = null;
+            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
@@ -155,7 +157,8 @@ public class DatabaseXML
         try
         {
             dataTable.ReadXml(str + ".xml");
-            DataRow dataRow = dataTable.Rows.Find(value2);
+            DataRow dataRow = null;
+            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
@@ -224,7 +227,8 @@ public class DatabaseXML
         try
         {
             dataTable.ReadXml(str + ".xml");
-            DataRow dataRow = dataTable.Rows.Find(value2);
+            DataRow dataRow = null;
+            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
@@ -280,7 +284,8 @@ public class DatabaseXML
         try
         {
             dataTable.ReadXml(str + ".xml");
-            DataRow dataRow = dataTable.Rows.Find(value2);
+            DataRow dataRow = null;
+            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
@@ -308,9 +313,10 @@ public class DatabaseXML
                     }
                     return result;
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
-                    string lastError2 = "missing field : \"" + text + "\"";
+                    // A failed write back is no missing field.
+                    string lastError2 = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + str + ".xml" + "\"" : "missing field : \"" + text + "\"";
                     this.lastErrorMsg = lastError2;
                     return result;
                 }
@@ -346,7 +352,8 @@ public class DatabaseXML
         try
         {
             dataTable.ReadXml(str + ".xml");
-            DataRow dataRow = dataTable.Rows.Find(value2);
+            DataRow dataRow = null;
+            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
@@ -367,9 +374,10 @@ public class DatabaseXML
                     }
                     return result;
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
-                    string lastError2 = "missing field : \"" + text + "\"";
+                    // A failed write back is no missing field.
+                    string lastError2 = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + str + ".xml" + "\"" : "missing field : \"" + text + "\"";
                     this.lastErrorMsg = lastError2;
                     return result;
                 }
@@ -405,7 +413,8 @@ public class DatabaseXML
         try
         {
             dataTable.ReadXml(str + ".xml");
-            DataRow dataRow = dataTable.Rows.Find(value2);
+            DataRow dataRow = null;
+            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
@@ -426,9 +435,10 @@ public class DatabaseXML
                     }
                     return result;
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
-                    string lastError2 = "missing field : \"" + text + "\"";
+                    // A failed write back is no missing field.
+                    string lastError2 = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + str + ".xml" + "\"" : "missing field : \"" + text + "\"";
                     this.lastErrorMsg = lastError2;
                     return result;
                 }

@@ -284,8 +284,9 @@ namespace ZenlaDex
 
             if (build == 1)
             {
-                // Clearing removes the old controls from the panel, and then everything is laid
-                // out again from the current results.
+                // The old controls are disposed, which removes them from the panel, and then
+                // everything is laid out again from the current results.
+                while (panel1.Controls.Count > 0) panel1.Controls[0].Dispose();
                 panel1.Controls.Clear();
 
                 for (i = 0; i < n; i++)
@@ -474,6 +475,7 @@ namespace ZenlaDex
 
             if (build == 1)
             {
+                while (panel2.Controls.Count > 0) panel2.Controls[0].Dispose();
                 panel2.Controls.Clear();
 
                 for (i = 0; i < n; i++)
@@ -644,6 +646,7 @@ namespace ZenlaDex
 
             if (build == 1)
             {
+                while (panel3.Controls.Count > 0) panel3.Controls[0].Dispose();
                 panel3.Controls.Clear();
 
                 for (i = 0; i < n; i++)
@@ -767,7 +770,7 @@ namespace ZenlaDex
         {
             base.OnPaint(e);
 
-            // A new pen is created on every paint.
+            // A new pen is created on every paint and released at its end.
             Pen p = new Pen(Color.Black);
 
             Rectangle r = panel1.Bounds;
@@ -787,6 +790,7 @@ namespace ZenlaDex
                 e.Graphics.DrawLine(p, new Point(r.Left, r.Top - 1), new Point(r.Right - 1, r.Top - 1));
                 e.Graphics.DrawLine(p, new Point(r.Left, r.Bottom), new Point(r.Right - 1, r.Bottom));
             }
+            p.Dispose();
         }
     }
 }
