@@ -11,7 +11,7 @@ namespace Tests
         [Fact]
         public void TypedValuesAreReadAndWrittenBackWithTheSchema()
         {
-            using (var folder = new TestFolder("002_PtDatatablePatcher/example"))
+            using (var folder = new TestFolder("PtDatatablePatcher/example"))
             {
                 var db = new DatabaseXML();
                 string t = Limits(folder);
@@ -43,7 +43,7 @@ namespace Tests
         [Fact]
         public void MissingFileRowAndFieldAreReported()
         {
-            using (var folder = new TestFolder("002_PtDatatablePatcher/example"))
+            using (var folder = new TestFolder("PtDatatablePatcher/example"))
             {
                 var db = new DatabaseXML();
                 string t = Limits(folder);
@@ -62,7 +62,7 @@ namespace Tests
         [Fact]
         public void RecordsAreAddedInsertedAndDeletedByName()
         {
-            using (var folder = new TestFolder("002_PtDatatablePatcher/example"))
+            using (var folder = new TestFolder("PtDatatablePatcher/example"))
             {
                 var db = new DatabaseXML();
                 string t = Limits(folder);

@@ -23,7 +23,7 @@ namespace Tests
     /// <summary>A shown form with a started Pt2DForm on a copy of the example project, recording its events.</summary>
     public sealed class EngineHost : IDisposable
     {
-        public readonly TestFolder Folder = new TestFolder("007_Pt2DClasses/example");
+        public readonly TestFolder Folder = new TestFolder("Pt2DClasses/example");
         public readonly Form Form = new Form();
         public readonly Pt2DForm View = new Pt2DForm();
         public readonly List<ApplicationInfoEventArgs> Infos = new List<ApplicationInfoEventArgs>();

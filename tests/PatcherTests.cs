@@ -11,7 +11,7 @@ namespace Tests
         [Fact]
         public void ExecuteAppliesTheFourCommandsToEveryTableNotExcluded()
         {
-            using (var folder = new TestFolder("002_PtDatatablePatcher/example"))
+            using (var folder = new TestFolder("PtDatatablePatcher/example"))
             {
                 string cwd = Environment.CurrentDirectory;
                 Environment.CurrentDirectory = folder.Path;
@@ -47,7 +47,7 @@ namespace Tests
         [Fact]
         public void ExecuteWaitsForAProjectTakesADotInItsNameAndAPairWithoutAValue()
         {
-            using (var folder = new TestFolder("002_PtDatatablePatcher/example"))
+            using (var folder = new TestFolder("PtDatatablePatcher/example"))
             {
                 Directory.Move(Path.Combine(folder.Path, "Projects/Demo"), Path.Combine(folder.Path, "Projects/Demo.v2"));
                 string cwd = Environment.CurrentDirectory;

@@ -16,7 +16,7 @@ namespace Tests
     /// <summary>Pt2Dcheck started on a copy of the example project, its editor filled.</summary>
     public sealed class CheckApp : IDisposable
     {
-        public readonly TestFolder Folder = new TestFolder("007_Pt2DClasses/example");
+        public readonly TestFolder Folder = new TestFolder("Pt2DClasses/example");
         public readonly MainForm Form;
 
         public CheckApp(string moreInstructions = "")

@@ -14,7 +14,7 @@ namespace Tests
     /// <summary>The operator screen started from a copy of the example work folder, laid out and ready.</summary>
     public sealed class OperatorScreen : IDisposable
     {
-        public readonly TestFolder Folder = new TestFolder("003_ZenlaDex/example");
+        public readonly TestFolder Folder = new TestFolder("ZenlaDex/example");
         public readonly ZenlaDex.Form1 Form = new ZenlaDex.Form1();
         public readonly List<string> Started = new List<string>();
 
