@@ -528,7 +528,7 @@ namespace Pt2DClasses
                      if (msg.eMsg != IntPtr.Zero)
                      {
                         ApplicationInfoEventArgs infoEvent = new ApplicationInfoEventArgs(msg.typ);
-                        PtNameInstance instance = new PtNameInstance((IntPtr)0, (IntPtr)msg.eMsg);
+                        PtNameInstance instance = new PtNameInstance(IntPtr.Zero, msg.eMsg);
                         infoEvent.Text = instance.Text;
                         instance.Dispose();
                         if (ptRunControl != null)
@@ -549,7 +549,7 @@ namespace Pt2DClasses
                   {
                       if (msg.eMsg != IntPtr.Zero)
                       {
-                        PtNameInstance instance = new PtNameInstance((IntPtr)0, msg.eMsg);
+                        PtNameInstance instance = new PtNameInstance(IntPtr.Zero, msg.eMsg);
                         if (deviceInitDone == false)
                         {
                            deviceInitDone = true;
@@ -609,10 +609,10 @@ namespace Pt2DClasses
                            rInfo.Name = instance.Name;
                            rInfo.Text = instance.Text;
                            rInfo.Comment = instance.Comment;
-                           rInfo.SetParam((int)instance.GetParam(0), 0);
-                           rInfo.SetParam((int)instance.GetParam(1), 1);
-                           rInfo.SetParam((int)instance.GetParam(2), 2);
-                           rInfo.SetParam((int)instance.GetParam(3), 3);
+                           rInfo.SetParam(instance.GetParam(0), 0);
+                           rInfo.SetParam(instance.GetParam(1), 1);
+                           rInfo.SetParam(instance.GetParam(2), 2);
+                           rInfo.SetParam(instance.GetParam(3), 3);
                            rInfo.Attr = instance.Attr;
                            rInfo.UserVal1 = instance.UserVal1;
                            rInfo.UserVal2 = instance.UserVal2;
@@ -687,7 +687,7 @@ namespace Pt2DClasses
                      if (msg.eMsg != IntPtr.Zero)
                      {
                         ApplicationInfoEventArgs infoEvent = new ApplicationInfoEventArgs(msg.typ);
-                        PtNameInstance instance = new PtNameInstance((IntPtr)0, (IntPtr)msg.eMsg);
+                        PtNameInstance instance = new PtNameInstance(IntPtr.Zero, msg.eMsg);
                         infoEvent.Text = instance.Text;
                         instance.Dispose();
                         OnApplicationInfo(infoEvent); 
@@ -699,7 +699,7 @@ namespace Pt2DClasses
                      if (msg.eMsg != IntPtr.Zero)
                      {
                         ApplicationInfoEventArgs infoEvent = new ApplicationInfoEventArgs(msg.typ);
-                        PtNameInstance instance = new PtNameInstance((IntPtr)0, (IntPtr)msg.eMsg);
+                        PtNameInstance instance = new PtNameInstance(IntPtr.Zero, msg.eMsg);
                         infoEvent.Text = instance.Text;
                         instance.Dispose();
                         OnApplicationInfo(infoEvent); 
@@ -718,7 +718,7 @@ namespace Pt2DClasses
                      if (msg.eMsg != IntPtr.Zero)
                      {
                         ApplicationInfoEventArgs infoEvent = new ApplicationInfoEventArgs(msg.typ);
-                        PtNameInstance instance = new PtNameInstance((IntPtr)0, (IntPtr)msg.eMsg);
+                        PtNameInstance instance = new PtNameInstance(IntPtr.Zero, msg.eMsg);
                         infoEvent.Text = instance.Text;
                         instance.Dispose();
                         OnApplicationInfo(infoEvent); 
@@ -737,7 +737,7 @@ namespace Pt2DClasses
                      if (msg.eMsg != IntPtr.Zero)
                      {
                         ApplicationInfoEventArgs infoEvent = new ApplicationInfoEventArgs(msg.typ);
-                        PtNameInstance instance = new PtNameInstance((IntPtr)0, (IntPtr)msg.eMsg);
+                        PtNameInstance instance = new PtNameInstance(IntPtr.Zero, msg.eMsg);
                         infoEvent.Text = instance.Text;
                         instance.Dispose();
                         OnApplicationInfo(infoEvent); 
