@@ -11,7 +11,7 @@ namespace PtDatatablePatcher
         {
             InitializeComponent();
         }
-        string currentProject = "";
+        string databaseFolder = "";
 
         DatabaseRW.DatabaseXML databaseHandler = new DatabaseRW.DatabaseXML();
 
@@ -22,7 +22,7 @@ namespace PtDatatablePatcher
             if (!System.IO.Directory.Exists("Projects"))
                 return;
             string[] directories = System.IO.Directory.GetDirectories("Projects");
-            char[] splitters = { (char)('\\'), System.IO.Path.DirectorySeparatorChar };
+            char[] splitters = { '\\', System.IO.Path.DirectorySeparatorChar };
             for (int i = 0; i < directories.Count(); i++)
             {
                 // Splitting on the folder separator gives "Projects" then the project folder name;
@@ -36,22 +36,22 @@ namespace PtDatatablePatcher
         private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
             // Stays empty until a project is picked; execute does nothing until then.
-            currentProject = System.IO.Path.Combine("Projects", comboBox1.Text, "Database");
+            databaseFolder = System.IO.Path.Combine("Projects", comboBox1.Text, "Database");
         }
 
         private void button1_Click(object sender, EventArgs e)
         {
-            char[] splitters = { (char)(';') };
+            char[] splitters = { ';' };
 
            
-            List<string> excludes = new List<string>();
-            if (currentProject.Length == 0)
+            List<string> tables = new List<string>();
+            if (databaseFolder.Length == 0)
                 return;
-            string[] allfiles = System.IO.Directory.GetFiles(currentProject, "*.xml");
+            string[] allfiles = System.IO.Directory.GetFiles(databaseFolder, "*.xml");
             // Patterns are plain substrings separated by ';'; empty entries are dropped so a
             // trailing ';' does not exclude every file.
             string[] excludePatterns = textBox1.Text.Split(splitters,StringSplitOptions.RemoveEmptyEntries);
-            excludes.Clear();
+            tables.Clear();
 
             //filter files using exclude pattern list
             for (int i = 0; i < allfiles.Count(); i++)
@@ -69,18 +69,16 @@ namespace PtDatatablePatcher
                 {
                     // Only the ".xml" extension is cut off, giving the table path; dots in folder
                     // or table names stay.
-                    // Despite its name this list holds the files that are kept, not the excluded
-                    // ones.
-                    excludes.Add(System.IO.Path.ChangeExtension(allfiles[i], null));
+                    tables.Add(System.IO.Path.ChangeExtension(allfiles[i], null));
                 }
             }
 
             //aplly patches to all of them
-            for (int k = 0; k < excludes.Count; k++ )
+            for (int k = 0; k < tables.Count; k++ )
             {
                 string[] lines = richTextBox1.Lines;
-                char[] splittersW = { (char)(' ') };
-                char[] splittersE = { (char)('=') };
+                char[] splittersW = { ' ' };
+                char[] splittersE = { '=' };
 
                 for (int i = 0; i < lines.Count(); i++)
                 {
@@ -107,18 +105,18 @@ namespace PtDatatablePatcher
                                     {
                                         // A row name with a '.' would be split again inside the
                                         // handler and address the wrong row.
-                                        databaseHandler.InsertRecord(excludes[k] + "." + words[1],datapair[1]);
+                                        databaseHandler.InsertRecord(tables[k] + "." + words[1],datapair[1]);
                                     }
                                 }
                                 else
                                 {
-                                    databaseHandler.AddRecord(excludes[k] + "." + words[1]);
+                                    databaseHandler.AddRecord(tables[k] + "." + words[1]);
                                 }
 
                                 break;
 
                             case "DELETE":
-                                databaseHandler.DeleteRecord(excludes[k] + "." + words[1]);
+                                databaseHandler.DeleteRecord(tables[k] + "." + words[1]);
                                 break;
 
                             case "SET":
@@ -130,7 +128,7 @@ namespace PtDatatablePatcher
                                     // '=' is skipped; SetString writes every value as a string
                                     // whatever the column type.
                                     if (datapair.Length > 1)
-                                        databaseHandler.SetString(excludes[k] + "." + words[1] + "." + datapair[0], datapair[1]);
+                                        databaseHandler.SetString(tables[k] + "." + words[1] + "." + datapair[0], datapair[1]);
                                 }
 
                                 break;
