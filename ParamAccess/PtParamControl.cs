@@ -49,11 +49,11 @@ namespace ParamAccess
                     // Fields are read as 32-bit words from the entry start, e.g. entry 3 starts at
                     // byte 132 and its posY is the word at byte 144.
                     info.type = (PtParamTableType)((int*)((byte*)table + p))[0];
-                    info.numberID = (int)((int*)((byte*)table + p))[1];
-                    info.posX = (int)((int*)((byte*)table + p))[2];
-                    info.posY = (int)((int*)((byte*)table + p))[3];
-                    info.sizX = (int)((int*)((byte*)table + p))[4];
-                    info.sizY = (int)((int*)((byte*)table + p))[5];
+                    info.numberID = ((int*)((byte*)table + p))[1];
+                    info.posX = ((int*)((byte*)table + p))[2];
+                    info.posY = ((int*)((byte*)table + p))[3];
+                    info.sizX = ((int*)((byte*)table + p))[4];
+                    info.sizY = ((int*)((byte*)table + p))[5];
                     // Words 6, 9 and 10 hold string addresses in 32-bit slots, which assumes
                     // 32-bit native pointers; words 7 and 8 are not read.
                     var clabel = (uint)((int*)((byte*)table + p))[6];

@@ -20,19 +20,17 @@ namespace ParamAccess
         /// </summary>
         private unsafe void _ClearParamCtrlAccess()
         {
-            RUN_CONTROL* control = this.runControl;
-            if (control != null)
+            if (this.runControl != null)
             {
-                PtRcNative.PtRc_DeleteLibraries(control);
-                PtRcNative.Delete((void*)control);
+                PtRcNative.PtRc_DeleteLibraries(this.runControl);
+                PtRcNative.Delete(this.runControl);
             }
             this.runControl = null;
             // The table belongs to the released libraries, so no entry is selected any more.
             this.table = null;
             this.maxTableEntries = 0;
-            byte* data = this.currentData;
-            if (data != null)
-                PtRcNative.PtRc_Free((void*)data);
+            if (this.currentData != null)
+                PtRcNative.PtRc_Free(this.currentData);
             this.currentData = null;
         }
 
@@ -91,9 +89,8 @@ namespace ParamAccess
                 // sizeCurrentData can be larger than the selected table's data.
                 if (dataSize > this.sizeCurrentData)
                 {
-                    byte* oldData = this.currentData;
-                    if (oldData != null)
-                        PtRcNative.PtRc_Free((void*)oldData);
+                    if (this.currentData != null)
+                        PtRcNative.PtRc_Free(this.currentData);
                     this.sizeCurrentData = dataSize;
                     // Calloc zero-fills the buffer. If it returns null, the table and its data are
                     // not loaded and the count stays 0.
@@ -102,23 +99,22 @@ namespace ParamAccess
                 if (this.currentData != null)
                 {
                     this.table = PtRcNative.PtRc_GetTableAddress(this.runControl, ansiName);
-                    PtRcNative.PtRc_GetParamData(this.runControl, ansiName, (void*)this.currentData, (uint)dataSize);
-                    PtControlTableEntry* firstEntry = this.table;
-                    if (firstEntry != null)
+                    PtRcNative.PtRc_GetParamData(this.runControl, ansiName, this.currentData, (uint)dataSize);
+                    if (this.table != null)
                     {
                         int count = 0;
                         // An entry whose type field is 255 marks the end of the table. If the
                         // first entry is already 255, the count stays 0.
-                        if (*(int*)firstEntry != (int)byte.MaxValue)
+                        if (*(int*)this.table != (int)PtParamTableType.PtIoEndOfTable)
                         {
-                            byte* entry = (byte*)firstEntry;
+                            byte* entry = (byte*)this.table;
                             // Entries are 44 bytes apart. The loop counts entries before the 255
                             // marker and stops at 256 even if no marker is found.
                             while (count < 256)
                             {
                                 ++count;
                                 entry += 44;
-                                if (*(int*)entry == (int)byte.MaxValue)
+                                if (*(int*)entry == (int)PtParamTableType.PtIoEndOfTable)
                                     break;
                             }
                         }
@@ -143,17 +139,15 @@ namespace ParamAccess
                 // again.
                 if (dataSize > this.sizeCurrentData)
                 {
-                    byte* oldData = this.currentData;
-                    if (oldData != null)
-                        PtRcNative.PtRc_Free((void*)oldData);
+                    if (this.currentData != null)
+                        PtRcNative.PtRc_Free(this.currentData);
                     this.sizeCurrentData = 0;
                     this.currentData = null;
                 }
-                byte* data = this.currentData;
                 // Writes back only the table's current size, which never exceeds sizeCurrentData
                 // here.
-                if (data != null)
-                    PtRcNative.PtRc_SetParamData(this.runControl, ansiName, (void*)data, (uint)dataSize, riseEvent ? 1 : 0, (int)setDataFlag);
+                if (this.currentData != null)
+                    PtRcNative.PtRc_SetParamData(this.runControl, ansiName, this.currentData, (uint)dataSize, riseEvent ? 1 : 0, (int)setDataFlag);
                 Marshal.FreeHGlobal(hglobalAnsi);
             }
         }
@@ -161,11 +155,10 @@ namespace ParamAccess
         {
             // Frees only the run control and the table it owned. The data buffer remains until
             // Dispose, and Update and SelectItem do nothing while runControl is null.
-            RUN_CONTROL* control = this.runControl;
-            if (control != null)
+            if (this.runControl != null)
             {
-                PtRcNative.PtRc_DeleteLibraries(control);
-                PtRcNative.Delete((void*)control);
+                PtRcNative.PtRc_DeleteLibraries(this.runControl);
+                PtRcNative.Delete(this.runControl);
             }
             this.runControl = null;
             this.table = null;
@@ -184,13 +177,12 @@ namespace ParamAccess
         {
             PtParamScreenInfo paramScreenInfo = new PtParamScreenInfo();
             paramScreenInfo.type = PtParamTableType.CT_NONE;
-            PtControlTableEntry* currentTable = this.table;
-            if (currentTable != null && tableIndex >= 0 && tableIndex < this.maxTableEntries)
+            if (this.table != null && tableIndex >= 0 && tableIndex < this.maxTableEntries)
             {
                 // Entry layout, 44 bytes: type at 0, numberID at 4, posX/posY at 8/12, sizX/sizY
                 // at 16/20, label pointer at 24, data offset at 28, field size at 32, choice-list
                 // pointer at 36, dependency pointer at 40.
-                byte* entry = (byte*)currentTable + tableIndex * 44;
+                byte* entry = (byte*)this.table + tableIndex * 44;
                 paramScreenInfo.type = (PtParamTableType)(*(int*)entry);
                 paramScreenInfo.numberID = *(int*)(entry + 4);
                 paramScreenInfo.posX = *(int*)(entry + 8);
@@ -212,63 +204,57 @@ namespace ParamAccess
         {
             if (tableIndex < 0 || tableIndex >= this.maxTableEntries)
                 return;
-            PtControlTableEntry* currentTable = this.table;
-            if (currentTable == null)
+            if (this.table == null)
                 return;
-            byte* entry = (byte*)currentTable + tableIndex * 44;
+            byte* entry = (byte*)this.table + tableIndex * 44;
             int fieldSize = *(int*)(entry + 32);
             // A field under 4 bytes cannot hold an int, so the value is dropped without any
             // signal. The same applies to every failed check below.
             if (fieldSize < 4)
                 return;
-            byte* data = this.currentData;
-            if (data == null)
+            if (this.currentData == null)
                 return;
             int offset = *(int*)(entry + 28);
             // Keeps the write inside the buffer. Example: offset 40 with field size 8 needs a
             // buffer of at least 48 bytes.
             if (offset + fieldSize > this.sizeCurrentData)
                 return;
-            *(int*)(data + offset) = value;
+            *(int*)(this.currentData + offset) = value;
         }
         public virtual unsafe void SetValueUInt(int tableIndex, uint value)
         {
             if (tableIndex < 0 || tableIndex >= this.maxTableEntries)
                 return;
-            PtControlTableEntry* currentTable = this.table;
-            if (currentTable == null)
+            if (this.table == null)
                 return;
-            byte* entry = (byte*)currentTable + tableIndex * 44;
+            byte* entry = (byte*)this.table + tableIndex * 44;
             int fieldSize = *(int*)(entry + 32);
             if (fieldSize < 4)
                 return;
-            byte* data = this.currentData;
-            if (data == null)
+            if (this.currentData == null)
                 return;
             int offset = *(int*)(entry + 28);
             if (offset + fieldSize > this.sizeCurrentData)
                 return;
-            *(int*)(data + offset) = (int)value;
+            *(int*)(this.currentData + offset) = (int)value;
         }
         public virtual unsafe void SetValueDouble(int tableIndex, double value)
         {
             if (tableIndex < 0 || tableIndex >= this.maxTableEntries)
                 return;
-            PtControlTableEntry* currentTable = this.table;
-            if (currentTable == null)
+            if (this.table == null)
                 return;
-            byte* entry = (byte*)currentTable + tableIndex * 44;
+            byte* entry = (byte*)this.table + tableIndex * 44;
             int fieldSize = *(int*)(entry + 32);
             // A double needs at least 8 bytes in the field.
             if (fieldSize < 8)
                 return;
-            byte* data = this.currentData;
-            if (data == null)
+            if (this.currentData == null)
                 return;
             int offset = *(int*)(entry + 28);
             if (offset + fieldSize > this.sizeCurrentData)
                 return;
-            *(double*)(data + offset) = value;
+            *(double*)(this.currentData + offset) = value;
         }
         public virtual unsafe void SetValueString(int tableIndex, string value)
         {
@@ -279,21 +265,19 @@ namespace ParamAccess
             int valueLength = PtRcNative.lstrlenA(ansiValue);
             if (tableIndex >= 0 && tableIndex < this.maxTableEntries)
             {
-                PtControlTableEntry* currentTable = this.table;
-                if (currentTable != null)
+                if (this.table != null)
                 {
-                    byte* entry = (byte*)currentTable + tableIndex * 44;
+                    byte* entry = (byte*)this.table + tableIndex * 44;
                     int fieldSize = *(int*)(entry + 32);
                     // Strictly greater leaves room for the terminating NUL. Example: a 10-byte
                     // field accepts at most 9 characters.
                     if (fieldSize > valueLength)
                     {
-                        byte* data = this.currentData;
-                        if (data != null)
+                        if (this.currentData != null)
                         {
                             int offset = *(int*)(entry + 28);
                             if (offset + fieldSize <= this.sizeCurrentData)
-                                PtRcNative.strcpy_s((sbyte*)(data + offset), (uint)fieldSize, ansiValue);
+                                PtRcNative.strcpy_s((sbyte*)(this.currentData + offset), (uint)fieldSize, ansiValue);
                         }
                     }
                 }
@@ -309,19 +293,17 @@ namespace ParamAccess
             int result = 0;
             if (tableIndex >= 0 && tableIndex < this.maxTableEntries)
             {
-                PtControlTableEntry* currentTable = this.table;
-                if (currentTable != null)
+                if (this.table != null)
                 {
-                    byte* entry = (byte*)currentTable + tableIndex * 44;
+                    byte* entry = (byte*)this.table + tableIndex * 44;
                     int fieldSize = *(int*)(entry + 32);
                     if (fieldSize >= 4)
                     {
-                        byte* data = this.currentData;
-                        if (data != null)
+                        if (this.currentData != null)
                         {
                             int offset = *(int*)(entry + 28);
                             if (offset + fieldSize <= this.sizeCurrentData)
-                                result = *(int*)(data + offset);
+                                result = *(int*)(this.currentData + offset);
                         }
                     }
                 }
@@ -333,19 +315,17 @@ namespace ParamAccess
             uint result = 0;
             if (tableIndex >= 0 && tableIndex < this.maxTableEntries)
             {
-                PtControlTableEntry* currentTable = this.table;
-                if (currentTable != null)
+                if (this.table != null)
                 {
-                    byte* entry = (byte*)currentTable + tableIndex * 44;
+                    byte* entry = (byte*)this.table + tableIndex * 44;
                     int fieldSize = *(int*)(entry + 32);
                     if (fieldSize >= 4)
                     {
-                        byte* data = this.currentData;
-                        if (data != null)
+                        if (this.currentData != null)
                         {
                             int offset = *(int*)(entry + 28);
                             if (offset + fieldSize <= this.sizeCurrentData)
-                                result = (uint)(*(int*)(data + offset));
+                                result = (uint)(*(int*)(this.currentData + offset));
                         }
                     }
                 }
@@ -357,19 +337,17 @@ namespace ParamAccess
             double result = 0.0;
             if (tableIndex >= 0 && tableIndex < this.maxTableEntries)
             {
-                PtControlTableEntry* currentTable = this.table;
-                if (currentTable != null)
+                if (this.table != null)
                 {
-                    byte* entry = (byte*)currentTable + tableIndex * 44;
+                    byte* entry = (byte*)this.table + tableIndex * 44;
                     int fieldSize = *(int*)(entry + 32);
                     if (fieldSize >= 8)
                     {
-                        byte* data = this.currentData;
-                        if (data != null)
+                        if (this.currentData != null)
                         {
                             int offset = *(int*)(entry + 28);
                             if (offset + fieldSize <= this.sizeCurrentData)
-                                result = *(double*)(data + offset);
+                                result = *(double*)(this.currentData + offset);
                         }
                     }
                 }
@@ -382,19 +360,17 @@ namespace ParamAccess
             string str = "";
             if (tableIndex >= 0 && tableIndex < this.maxTableEntries)
             {
-                PtControlTableEntry* currentTable = this.table;
-                if (currentTable != null)
+                if (this.table != null)
                 {
-                    byte* entry = (byte*)currentTable + tableIndex * 44;
+                    byte* entry = (byte*)this.table + tableIndex * 44;
                     int fieldSize = *(int*)(entry + 32);
                     if (fieldSize > 0)
                     {
-                        byte* data = this.currentData;
-                        if (data != null)
+                        if (this.currentData != null)
                         {
                             int offset = *(int*)(entry + 28);
                             if (offset + fieldSize <= this.sizeCurrentData)
-                                str = new string((sbyte*)(data + offset));
+                                str = new string((sbyte*)(this.currentData + offset));
                         }
                     }
                 }
