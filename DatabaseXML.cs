@@ -25,7 +25,7 @@ public class DatabaseXML
 
     /// <summary>
     /// Expects "table.row.field"; the first part names the file "table.xml" and the third names the
-    /// column. With fewer than three parts, array[2] throws before the try, so the exception
+    /// column. With fewer than three parts, nameParts[2] throws before the try, so the exception
     /// reaches the caller. Parts after the third are ignored.
     /// </summary>
     public DataType GetType(string Db_Record_Field_Name)
@@ -34,15 +34,12 @@ public class DatabaseXML
         System.Type type = null;
         // The file is read again on every call; nothing is cached between calls.
         DataTable dataTable = new DataTable();
-        string[] array = Db_Record_Field_Name.Split(new char[]
-        {
-            '.'
-        });
-        string str = array[0];
-        string columnName = array[2];
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string columnName = nameParts[2];
         try
         {
-            dataTable.ReadXml(str + ".xml");
+            dataTable.ReadXml(DbName + ".xml");
             DataColumn dataColumn = dataTable.Columns[columnName];
             if (dataColumn != null)
             {
@@ -50,14 +47,12 @@ public class DatabaseXML
             }
             else
             {
-                string lastError = "missing field : \"" + columnName + "\"";
-                this.lastErrorMsg = lastError;
+                this.lastErrorMsg = "missing field : \"" + columnName + "\"";
             }
         }
         catch (System.Exception)
         {
-            string lastError2 = "missing file : \"" + str + ".xml" + "\"";
-            this.lastErrorMsg = lastError2;
+            this.lastErrorMsg = "missing file : \"" + DbName + ".xml" + "\"";
         }
         // Each mapping line below replaces the kind only when the type name matches, so at most
         // one applies. Any other column type, or a failed lookup, leaves DB_TYPE_NONE.
@@ -77,62 +72,55 @@ public class DatabaseXML
     /// </summary>
     public bool GetDouble(string Db_Record_Field_Name, ref double value)
     {
-        object obj = null;
+        object fetchedValue = null;
         string columnName = null;
-        string[] array = Db_Record_Field_Name.Split(new char[]
-        {
-            '.'
-        });
-        string str = array[0];
-        string value2 = array[1];
-        columnName = array[2];
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string RecordName = nameParts[1];
+        columnName = nameParts[2];
         bool result = false;
         DataTable dataTable = new DataTable();
         try
         {
-            dataTable.ReadXml(str + ".xml");
+            dataTable.ReadXml(DbName + ".xml");
             // Find searches by the table's primary key, so the file must define one. The key
             // string is converted to the key column's type. When Find throws for either, the row
             // counts as missing; the file was read.
             DataRow dataRow = null;
-            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
+            try { dataRow = dataTable.Rows.Find(RecordName); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
                 {
                     // The indexer throws for an unknown column name; the inner catch reports that
                     // as a missing field.
-                    obj = dataRow[columnName];
+                    fetchedValue = dataRow[columnName];
                     // An empty cell comes back as DBNull rather than null, so it fails this test
                     // and is reported with type "DBNull".
-                    if (obj != null && obj.GetType().Name.CompareTo("Double") == 0)
+                    if (fetchedValue != null && fetchedValue.GetType().Name.CompareTo("Double") == 0)
                     {
-                        value = (double)obj;
+                        value = (double)fetchedValue;
                         result = true;
                     }
                     else
                     {
-                        string lastError = "type of : \"" + columnName + "\" is : " + obj.GetType().Name;
-                        this.lastErrorMsg = lastError;
+                        this.lastErrorMsg = "type of : \"" + columnName + "\" is : " + fetchedValue.GetType().Name;
                     }
                     return result;
                 }
                 catch (System.Exception)
                 {
-                    string lastError2 = "missing field : \"" + columnName + "\"";
-                    this.lastErrorMsg = lastError2;
+                    this.lastErrorMsg = "missing field : \"" + columnName + "\"";
                     return result;
                 }
             }
             // This is reached only when no row has that key, because the row branch always
             // returns.
-            string lastError3 = "missing row : \"" + value2 + "\"";
-            this.lastErrorMsg = lastError3;
+            this.lastErrorMsg = "missing row : \"" + RecordName + "\"";
         }
         catch (System.Exception)
         {
-            string lastError4 = "missing file : \"" + str + ".xml" + "\"";
-            this.lastErrorMsg = lastError4;
+            this.lastErrorMsg = "missing file : \"" + DbName + ".xml" + "\"";
         }
         return result;
     }
@@ -142,67 +130,60 @@ public class DatabaseXML
     /// </summary>
     public bool GetInteger(string Db_Record_Field_Name, ref int value)
     {
-        object obj = null;
-        long num = 0L;
+        object fetchedValue = null;
+        long longValue = 0L;
         string columnName = null;
-        string[] array = Db_Record_Field_Name.Split(new char[]
-        {
-            '.'
-        });
-        string str = array[0];
-        string value2 = array[1];
-        columnName = array[2];
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string RecordName = nameParts[1];
+        columnName = nameParts[2];
         bool result = false;
         DataTable dataTable = new DataTable();
         try
         {
-            dataTable.ReadXml(str + ".xml");
+            dataTable.ReadXml(DbName + ".xml");
             DataRow dataRow = null;
-            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
+            try { dataRow = dataTable.Rows.Find(RecordName); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
                 {
-                    obj = dataRow[columnName];
-                    if (obj != null)
+                    fetchedValue = dataRow[columnName];
+                    if (fetchedValue != null)
                     {
-                        if (obj.GetType().Name.CompareTo("Int32") == 0)
+                        if (fetchedValue.GetType().Name.CompareTo("Int32") == 0)
                         {
-                            value = (int)obj;
+                            value = (int)fetchedValue;
                             result = true;
                         }
                         // This is not chained with else to the Int32 test. For an Int32 value,
                         // result is already true, so the error branch below is skipped.
-                        if (obj.GetType().Name.CompareTo("Int64") == 0)
+                        if (fetchedValue.GetType().Name.CompareTo("Int64") == 0)
                         {
-                            num = (long)obj;
+                            longValue = (long)fetchedValue;
                             // An unchecked cast keeps only the low 32 bits, so Int64 values
                             // outside the int range arrive changed.
-                            value = (int)num;
+                            value = (int)longValue;
                             result = true;
                         }
                         else if (!result)
                         {
-                            string lastError = "type of : \"" + columnName + "\" is : " + obj.GetType().Name;
-                            this.lastErrorMsg = lastError;
+                            this.lastErrorMsg = "type of : \"" + columnName + "\" is : " + fetchedValue.GetType().Name;
                         }
                     }
                     return result;
                 }
                 catch (System.Exception)
                 {
-                    string lastError2 = "missing field : \"" + columnName + "\"";
-                    this.lastErrorMsg = lastError2;
+                    this.lastErrorMsg = "missing field : \"" + columnName + "\"";
                     return result;
                 }
             }
-            string lastError3 = "missing row : \"" + value2 + "\"";
-            this.lastErrorMsg = lastError3;
+            this.lastErrorMsg = "missing row : \"" + RecordName + "\"";
         }
         catch (System.Exception)
         {
-            string lastError4 = "missing file : \"" + str + ".xml" + "\"";
-            this.lastErrorMsg = lastError4;
+            this.lastErrorMsg = "missing file : \"" + DbName + ".xml" + "\"";
         }
         return result;
     }
@@ -213,53 +194,46 @@ public class DatabaseXML
     /// </summary>
     public bool GetString(string Db_Record_Field_Name, ref string value)
     {
-        object obj = null;
+        object fetchedValue = null;
         string columnName = null;
-        string[] array = Db_Record_Field_Name.Split(new char[]
-        {
-            '.'
-        });
-        string str = array[0];
-        string value2 = array[1];
-        columnName = array[2];
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string RecordName = nameParts[1];
+        columnName = nameParts[2];
         bool result = false;
         DataTable dataTable = new DataTable();
         try
         {
-            dataTable.ReadXml(str + ".xml");
+            dataTable.ReadXml(DbName + ".xml");
             DataRow dataRow = null;
-            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
+            try { dataRow = dataTable.Rows.Find(RecordName); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
                 {
-                    obj = dataRow[columnName];
-                    if (obj != null && obj.GetType().Name.CompareTo("String") == 0)
+                    fetchedValue = dataRow[columnName];
+                    if (fetchedValue != null && fetchedValue.GetType().Name.CompareTo("String") == 0)
                     {
-                        value = (string)obj;
+                        value = (string)fetchedValue;
                         result = true;
                     }
                     else
                     {
-                        string lastError = "type of : \"" + columnName + "\" is : " + obj.GetType().Name;
-                        this.lastErrorMsg = lastError;
+                        this.lastErrorMsg = "type of : \"" + columnName + "\" is : " + fetchedValue.GetType().Name;
                     }
                     return result;
                 }
                 catch (System.Exception)
                 {
-                    string lastError2 = "missing field : \"" + columnName + "\"";
-                    this.lastErrorMsg = lastError2;
+                    this.lastErrorMsg = "missing field : \"" + columnName + "\"";
                     return result;
                 }
             }
-            string lastError3 = "missing row : \"" + value2 + "\"";
-            this.lastErrorMsg = lastError3;
+            this.lastErrorMsg = "missing row : \"" + RecordName + "\"";
         }
         catch (System.Exception)
         {
-            string lastError4 = "missing file : \"" + str + ".xml" + "\"";
-            this.lastErrorMsg = lastError4;
+            this.lastErrorMsg = "missing file : \"" + DbName + ".xml" + "\"";
         }
         return result;
     }
@@ -271,63 +245,55 @@ public class DatabaseXML
     public bool SetDouble(string Db_Record_Field_Name, double value)
     {
         DataTable dataTable = new DataTable();
-        object obj = null;
-        string text = null;
-        string[] array = Db_Record_Field_Name.Split(new char[]
-        {
-            '.'
-        });
-        string str = array[0];
-        string value2 = array[1];
-        text = array[2];
+        object fetchedValue = null;
+        string columnName = null;
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string RecordName = nameParts[1];
+        columnName = nameParts[2];
         bool result = false;
         try
         {
-            dataTable.ReadXml(str + ".xml");
+            dataTable.ReadXml(DbName + ".xml");
             DataRow dataRow = null;
-            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
+            try { dataRow = dataTable.Rows.Find(RecordName); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
                 {
-                    obj = dataRow[text];
+                    fetchedValue = dataRow[columnName];
                     // The current cell decides the type check, so an empty (DBNull) cell cannot be
                     // set through this method.
-                    if (obj != null && obj.GetType().Name.CompareTo("Double") == 0)
+                    if (fetchedValue != null && fetchedValue.GetType().Name.CompareTo("Double") == 0)
                     {
-                        obj = value;
-                        dataRow[text] = obj;
+                        dataRow[columnName] = value;
                         // AcceptChanges commits the edit, so the table holds one current version
                         // of each row before it is saved.
                         dataTable.AcceptChanges();
                         // WriteSchema keeps the column types and key in the file. Without them,
                         // the next ReadXml would read every column as String, and the typed checks
                         // and Find would no longer work.
-                        dataTable.WriteXml(str + ".xml", XmlWriteMode.WriteSchema);
+                        dataTable.WriteXml(DbName + ".xml", XmlWriteMode.WriteSchema);
                         result = true;
                     }
                     else
                     {
-                        string lastError = "type of : \"" + text + "\" is : " + obj.GetType().Name;
-                        this.lastErrorMsg = lastError;
+                        this.lastErrorMsg = "type of : \"" + columnName + "\" is : " + fetchedValue.GetType().Name;
                     }
                     return result;
                 }
                 catch (System.Exception ex)
                 {
                     // A failed write back is no missing field.
-                    string lastError2 = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + str + ".xml" + "\"" : "missing field : \"" + text + "\"";
-                    this.lastErrorMsg = lastError2;
+                    this.lastErrorMsg = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + DbName + ".xml" + "\"" : "missing field : \"" + columnName + "\"";
                     return result;
                 }
             }
-            string lastError3 = "missing row : \"" + value2 + "\"";
-            this.lastErrorMsg = lastError3;
+            this.lastErrorMsg = "missing row : \"" + RecordName + "\"";
         }
         catch (System.Exception)
         {
-            string lastError4 = "missing file : \"" + str + ".xml" + "\"";
-            this.lastErrorMsg = lastError4;
+            this.lastErrorMsg = "missing file : \"" + DbName + ".xml" + "\"";
         }
         return result;
     }
@@ -339,56 +305,48 @@ public class DatabaseXML
     public bool SetInteger(string Db_Record_Field_Name, int value)
     {
         DataTable dataTable = new DataTable();
-        object obj = null;
-        string text = null;
-        string[] array = Db_Record_Field_Name.Split(new char[]
-        {
-            '.'
-        });
-        string str = array[0];
-        string value2 = array[1];
-        text = array[2];
+        object fetchedValue = null;
+        string columnName = null;
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string RecordName = nameParts[1];
+        columnName = nameParts[2];
         bool result = false;
         try
         {
-            dataTable.ReadXml(str + ".xml");
+            dataTable.ReadXml(DbName + ".xml");
             DataRow dataRow = null;
-            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
+            try { dataRow = dataTable.Rows.Find(RecordName); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
                 {
-                    obj = dataRow[text];
-                    if (obj != null && obj.GetType().Name.CompareTo("Int32") == 0)
+                    fetchedValue = dataRow[columnName];
+                    if (fetchedValue != null && fetchedValue.GetType().Name.CompareTo("Int32") == 0)
                     {
-                        obj = value;
-                        dataRow[text] = obj;
+                        dataRow[columnName] = value;
                         dataTable.AcceptChanges();
-                        dataTable.WriteXml(str + ".xml", XmlWriteMode.WriteSchema);
+                        dataTable.WriteXml(DbName + ".xml", XmlWriteMode.WriteSchema);
                         result = true;
                     }
                     else
                     {
-                        string lastError = "type of : \"" + text + "\" is : " + obj.GetType().Name;
-                        this.lastErrorMsg = lastError;
+                        this.lastErrorMsg = "type of : \"" + columnName + "\" is : " + fetchedValue.GetType().Name;
                     }
                     return result;
                 }
                 catch (System.Exception ex)
                 {
                     // A failed write back is no missing field.
-                    string lastError2 = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + str + ".xml" + "\"" : "missing field : \"" + text + "\"";
-                    this.lastErrorMsg = lastError2;
+                    this.lastErrorMsg = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + DbName + ".xml" + "\"" : "missing field : \"" + columnName + "\"";
                     return result;
                 }
             }
-            string lastError3 = "missing row : \"" + value2 + "\"";
-            this.lastErrorMsg = lastError3;
+            this.lastErrorMsg = "missing row : \"" + RecordName + "\"";
         }
         catch (System.Exception)
         {
-            string lastError4 = "missing file : \"" + str + ".xml" + "\"";
-            this.lastErrorMsg = lastError4;
+            this.lastErrorMsg = "missing file : \"" + DbName + ".xml" + "\"";
         }
         return result;
     }
@@ -400,56 +358,48 @@ public class DatabaseXML
     public bool SetString(string Db_Record_Field_Name, string value)
     {
         DataTable dataTable = new DataTable();
-        object obj = null;
-        string text = null;
-        string[] array = Db_Record_Field_Name.Split(new char[]
-        {
-            '.'
-        });
-        string str = array[0];
-        string value2 = array[1];
-        text = array[2];
+        object fetchedValue = null;
+        string columnName = null;
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string RecordName = nameParts[1];
+        columnName = nameParts[2];
         bool result = false;
         try
         {
-            dataTable.ReadXml(str + ".xml");
+            dataTable.ReadXml(DbName + ".xml");
             DataRow dataRow = null;
-            try { dataRow = dataTable.Rows.Find(value2); } catch (System.Exception) { }
+            try { dataRow = dataTable.Rows.Find(RecordName); } catch (System.Exception) { }
             if (dataRow != null)
             {
                 try
                 {
-                    obj = dataRow[text];
-                    if (obj != null && obj.GetType().Name.CompareTo("String") == 0)
+                    fetchedValue = dataRow[columnName];
+                    if (fetchedValue != null && fetchedValue.GetType().Name.CompareTo("String") == 0)
                     {
-                        obj = value;
-                        dataRow[text] = value;
+                        dataRow[columnName] = value;
                         dataTable.AcceptChanges();
-                        dataTable.WriteXml(str + ".xml", XmlWriteMode.WriteSchema);
+                        dataTable.WriteXml(DbName + ".xml", XmlWriteMode.WriteSchema);
                         result = true;
                     }
                     else
                     {
-                        string lastError = "type of : \"" + text + "\" is : " + obj.GetType().Name;
-                        this.lastErrorMsg = lastError;
+                        this.lastErrorMsg = "type of : \"" + columnName + "\" is : " + fetchedValue.GetType().Name;
                     }
                     return result;
                 }
                 catch (System.Exception ex)
                 {
                     // A failed write back is no missing field.
-                    string lastError2 = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + str + ".xml" + "\"" : "missing field : \"" + text + "\"";
-                    this.lastErrorMsg = lastError2;
+                    this.lastErrorMsg = (ex is System.IO.IOException || ex is UnauthorizedAccessException) ? "can't write file : \"" + DbName + ".xml" + "\"" : "missing field : \"" + columnName + "\"";
                     return result;
                 }
             }
-            string lastError3 = "missing row : \"" + value2 + "\"";
-            this.lastErrorMsg = lastError3;
+            this.lastErrorMsg = "missing row : \"" + RecordName + "\"";
         }
         catch (System.Exception)
         {
-            string lastError4 = "missing file : \"" + str + ".xml" + "\"";
-            this.lastErrorMsg = lastError4;
+            this.lastErrorMsg = "missing file : \"" + DbName + ".xml" + "\"";
         }
         return result;
     }

@@ -34,11 +34,11 @@ namespace DatabaseRW
              DataTable DbTable = new DataTable();
              
              char[] splitters = { '.' };
-             string[] dbError = Db_Record_Field_Name.Split(splitters);
+             string[] nameParts = Db_Record_Field_Name.Split(splitters);
 
-             string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
-             string RecordName = dbError[dbError.Length - 2];
-             string fieldName = dbError[dbError.Length - 1];
+             string DbName = string.Join(".", nameParts, 0, nameParts.Length - 2);
+             string RecordName = nameParts[nameParts.Length - 2];
+             string fieldName = nameParts[nameParts.Length - 1];
 
              DataType dataType = DataType.DataNone;
              System.Type type = null;
@@ -94,11 +94,11 @@ namespace DatabaseRW
             DataTable DbTable = new DataTable();
 
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Field_Name.Split(splitters);
+            string[] nameParts = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
-            string RecordName = dbError[dbError.Length - 2];
-            string fieldName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 2);
+            string RecordName = nameParts[nameParts.Length - 2];
+            string fieldName = nameParts[nameParts.Length - 1];
             bool retVal = false;
             try
             {
@@ -150,11 +150,11 @@ namespace DatabaseRW
             DataTable DbTable = new DataTable();
 
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Field_Name.Split(splitters);
+            string[] nameParts = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
-            string RecordName = dbError[dbError.Length - 2];
-            string fieldName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 2);
+            string RecordName = nameParts[nameParts.Length - 2];
+            string fieldName = nameParts[nameParts.Length - 1];
             bool retVal = false;
             try
             {
@@ -220,11 +220,11 @@ namespace DatabaseRW
         {
             DataTable DbTable = new DataTable();
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Field_Name.Split(splitters);
+            string[] nameParts = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
-            string RecordName = dbError[dbError.Length - 2];
-            string fieldName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 2);
+            string RecordName = nameParts[nameParts.Length - 2];
+            string fieldName = nameParts[nameParts.Length - 1];
             bool retVal = false;
             try
             {
@@ -272,11 +272,11 @@ namespace DatabaseRW
             DataTable DbTable = new DataTable();
 
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Field_Name.Split(splitters);
+            string[] nameParts = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
-            string RecordName = dbError[dbError.Length - 2];
-            string fieldName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 2);
+            string RecordName = nameParts[nameParts.Length - 2];
+            string fieldName = nameParts[nameParts.Length - 1];
             bool retVal = false;
 
             try
@@ -331,11 +331,11 @@ namespace DatabaseRW
             DataTable DbTable = new DataTable();
 
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Field_Name.Split(splitters);
+            string[] nameParts = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
-            string RecordName = dbError[dbError.Length - 2];
-            string fieldName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 2);
+            string RecordName = nameParts[nameParts.Length - 2];
+            string fieldName = nameParts[nameParts.Length - 1];
             bool retVal = false;
 
             try
@@ -382,11 +382,11 @@ namespace DatabaseRW
             DataTable DbTable = new DataTable();
 
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Field_Name.Split(splitters);
+            string[] nameParts = Db_Record_Field_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 2);
-            string RecordName = dbError[dbError.Length - 2];
-            string fieldName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 2);
+            string RecordName = nameParts[nameParts.Length - 2];
+            string fieldName = nameParts[nameParts.Length - 1];
             bool retVal = false;
             try
             {
@@ -431,10 +431,10 @@ namespace DatabaseRW
         {
             DataTable DbTable = new DataTable();
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Name.Split(splitters);
+            string[] nameParts = Db_Record_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 1);
-            string RecordName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 1);
+            string RecordName = nameParts[nameParts.Length - 1];
             bool retVal = false;
             try
             {
@@ -483,10 +483,10 @@ namespace DatabaseRW
         {
             DataTable DbTable = new DataTable();
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Name.Split(splitters);
+            string[] nameParts = Db_Record_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 1);
-            string RecordName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 1);
+            string RecordName = nameParts[nameParts.Length - 1];
             bool retVal = false;
             try
             {
@@ -536,10 +536,10 @@ namespace DatabaseRW
         {
             DataTable DbTable = new DataTable();
             char[] splitters = { '.' };
-            string[] dbError = Db_Record_Name.Split(splitters);
+            string[] nameParts = Db_Record_Name.Split(splitters);
 
-            string DbName = string.Join(".", dbError, 0, dbError.Length - 1);
-            string RecordName = dbError[dbError.Length - 1];
+            string DbName = string.Join(".", nameParts, 0, nameParts.Length - 1);
+            string RecordName = nameParts[nameParts.Length - 1];
             bool retVal = false;
             try
             {

@@ -31,10 +31,10 @@ namespace DatabaseRW
     public DataType GetType(string Db_Record_Field_Name)
     {
       DataTable dataTable = new DataTable();
-      string[]  result = Db_Record_Field_Name.Split('.');
-      string DbName = result[0];
-      string DbRecordName = result[1];
-      string DbRecordFieldName = result[2];
+      string[]  nameParts = Db_Record_Field_Name.Split('.');
+      string DbName = nameParts[0];
+      string DbRecordName = nameParts[1];
+      string DbRecordFieldName = nameParts[2];
       DataType result_Type = DataType.DataNone;
       Type Field_Type = null;
       try 
@@ -80,10 +80,10 @@ namespace DatabaseRW
 		public bool GetDouble(string Db_Record_Field_Name, ref double value)
 		{
         DataTable dataTable = new DataTable();
-        string[]  result = Db_Record_Field_Name.Split('.');
-        string DbName = result[0];
-        string DbRecordName = result[1];
-        string DbRecordFieldName = result[2];
+        string[]  nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string DbRecordName = nameParts[1];
+        string DbRecordFieldName = nameParts[2];
         bool OK = false;
         try 
         {
@@ -131,10 +131,10 @@ namespace DatabaseRW
 		public bool GetInteger(string Db_Record_Field_Name, ref int value)
 		{
         DataTable dataTable = new DataTable();
-        string[] result = Db_Record_Field_Name.Split('.');
-        string DbName = result[0];
-        string DbRecordName = result[1];
-        string DbRecordFieldName = result[2];
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string DbRecordName = nameParts[1];
+        string DbRecordFieldName = nameParts[2];
         bool OK = false;
         try 
         {
@@ -178,10 +178,10 @@ namespace DatabaseRW
 		public bool GetString(string Db_Record_Field_Name, ref string value)
 		{
         DataTable dataTable = new DataTable();
-        string[] result = Db_Record_Field_Name.Split('.');
-        string DbName = result[0];
-        string DbRecordName = result[1];
-        string DbRecordFieldName = result[2];
+        string[] nameParts = Db_Record_Field_Name.Split('.');
+        string DbName = nameParts[0];
+        string DbRecordName = nameParts[1];
+        string DbRecordFieldName = nameParts[2];
         bool OK = false;
         try 
         {
@@ -224,10 +224,10 @@ namespace DatabaseRW
 		public bool SetDouble(string Db_Record_Field_Name, double value)
 		{
 			DataTable dataTable = new DataTable();
-			string[] result = Db_Record_Field_Name.Split('.');
-			string DbName = result[0];
-			string DbRecordName = result[1];
-			string DbRecordFieldName = result[2];
+			string[] nameParts = Db_Record_Field_Name.Split('.');
+			string DbName = nameParts[0];
+			string DbRecordName = nameParts[1];
+			string DbRecordFieldName = nameParts[2];
 			bool OK = false;
 			try
 			{
@@ -272,10 +272,10 @@ namespace DatabaseRW
 		public bool SetInteger(string Db_Record_Field_Name, int value)
 		{
 			DataTable dataTable = new DataTable();
-			string[] result = Db_Record_Field_Name.Split('.');
-			string DbName = result[0];
-			string DbRecordName = result[1];
-			string DbRecordFieldName = result[2];
+			string[] nameParts = Db_Record_Field_Name.Split('.');
+			string DbName = nameParts[0];
+			string DbRecordName = nameParts[1];
+			string DbRecordFieldName = nameParts[2];
 			bool OK = false;
 			try
 			{
@@ -312,10 +312,10 @@ namespace DatabaseRW
 		public bool SetString(string Db_Record_Field_Name, string value)
 		{
 			DataTable dataTable = new DataTable();
-			string[] result = Db_Record_Field_Name.Split('.');
-			string DbName = result[0];
-			string DbRecordName = result[1];
-			string DbRecordFieldName = result[2];
+			string[] nameParts = Db_Record_Field_Name.Split('.');
+			string DbName = nameParts[0];
+			string DbRecordName = nameParts[1];
+			string DbRecordFieldName = nameParts[2];
 			bool OK = false;
 			try
 			{
@@ -325,7 +325,6 @@ namespace DatabaseRW
 				{
 					try
 					{
-						object aRowValue = aRow[DbRecordFieldName];
 						if (aRow[DbRecordFieldName] != null)
 						{
 							aRow.SetField(DbRecordFieldName, value);
@@ -357,9 +356,9 @@ namespace DatabaseRW
 		public bool AddRecord(string Db_Record_Name)
     {
       DataTable dataTable = new DataTable();
-      string[]  result = Db_Record_Name.Split('.');
-      string DbName = result[0];
-      string DbRecordName = result[1];
+      string[]  nameParts = Db_Record_Name.Split('.');
+      string DbName = nameParts[0];
+      string DbRecordName = nameParts[1];
       bool OK = false;
       try 
       {
