@@ -1,6 +1,6 @@
 /*
  * Stand-in for the five event calls of the Windows API (kernel32.dll) that SyncObjectEvent in
- * PtHttpServerClass.cs makes, which Mono lacks: events on pthreads. Not Windows' kernel32.
+ * PtHttpServer.cs makes, which Mono lacks: events on pthreads. Not Windows' kernel32.
  * Pt2DClasses.dll.config maps kernel32.dll to this library.
  */
 #include <errno.h>
