@@ -248,7 +248,7 @@ namespace ZenlaDex
                         // step. See ActionAfterMeasurement_1.
                         case Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP: ActionAfterMeasurement_1(); break;
                         case Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE: break;
-                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break; ;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break;
                     }
                     break;
                 case Pt2dClient.PtMsgTyp.PT_MSG_APPL_WIN_SIZE:
@@ -443,7 +443,7 @@ namespace ZenlaDex
                     {
                         case Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP: ActionAfterMeasurement_2(); break;
                         case Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE: break;
-                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break; ;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break;
                     }
                     break;
                 case Pt2dClient.PtMsgTyp.PT_MSG_APPL_WIN_SIZE:
@@ -613,7 +613,7 @@ namespace ZenlaDex
                     {
                         case Pt2dClient.PtRunMode.PT_RUN_MODE_SETUP: ActionAfterMeasurement_3(); break;
                         case Pt2dClient.PtRunMode.PT_RUN_MODE_LIVE: break;
-                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break; ;
+                        case Pt2dClient.PtRunMode.PT_RUN_MODE_MEASURE: break;
                     }
                     break;
                 case Pt2dClient.PtMsgTyp.PT_MSG_APPL_WIN_SIZE:

@@ -39,7 +39,7 @@ namespace ZenlaDex
   public class PersistApplInfo
   {
     private XmlSerializer aFormatter = new XmlSerializer(typeof(PersistInfo));
-    private string fileName = ("persistInfo.xml");
+    private string fileName = "persistInfo.xml";
     public  PersistInfo     persistInfo = new PersistInfo();
 
     /// <summary>
