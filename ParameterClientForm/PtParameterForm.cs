@@ -1123,10 +1123,10 @@ namespace ParameterClientForm
                             if (this.pControl != null)
                             {
                                 string valueText = ((TextBox)pElement.editObject).Text;
-                                double intValue = 0.0;
-                                if (ConvertToDouble(valueText, ((Label)pElement.infoObject).Text, ref intValue))
+                                double doubleValue = 0.0;
+                                if (ConvertToDouble(valueText, ((Label)pElement.infoObject).Text, ref doubleValue))
                                 {
-                                    this.pControl.SetValueDouble(pElement.tabelIndex, intValue);
+                                    this.pControl.SetValueDouble(pElement.tabelIndex, doubleValue);
                                 }
                             }
                             break;
@@ -1349,7 +1349,7 @@ namespace ParameterClientForm
         /// Value and bounds are parsed with nfi, so "0.5...2.5" uses '.' as the decimal separator.
         /// Unparsable text is refused.
         /// </summary>
-        private bool ConvertToDouble(string text, string range, ref double intValue)
+        private bool ConvertToDouble(string text, string range, ref double doubleValue)
         {
             double pValu1 = 0;
             double pValu2, pValue;
@@ -1385,7 +1385,7 @@ namespace ParameterClientForm
                 bRangeCheckOk = true;
             }
 
-            if (bRangeCheckOk) intValue = pValue;
+            if (bRangeCheckOk) doubleValue = pValue;
 
             return (bRangeCheckOk);
         }

@@ -175,7 +175,7 @@ namespace Pt2Dcheck
     /// <summary>
     /// The whole text is parsed, without the truncation the integer versions do.
     /// </summary>
-    private bool ConvertToDouble(string text, string range, ref double intValue)
+    private bool ConvertToDouble(string text, string range, ref double doubleValue)
     {
       double value = 0;
       double minVal, maxVal;
@@ -210,7 +210,7 @@ namespace Pt2Dcheck
       else
         isOk = true;
       if (isOk)
-        intValue = value;
+        doubleValue = value;
       return (isOk);
     }
   }

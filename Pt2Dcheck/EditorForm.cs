@@ -2404,15 +2404,15 @@ namespace Pt2Dcheck
             return paramOk;
         }
 
-        private bool ConvertToDouble(string text, string range, ref double intValue)
+        private bool ConvertToDouble(string text, string range, ref double doubleValue)
         {
-            double intVal = 0, intFrom, intTo;
+            double doubleVal = 0, doubleFrom, doubleTo;
             bool paramOk = false;
             string[] strSplit;
             string[] strSplitter = { "...", " " };
 
             try {
-                intVal = Double.Parse(text, nfi);
+                doubleVal = Double.Parse(text, nfi);
             }
             catch (Exception) {
                 return false;
@@ -2420,9 +2420,9 @@ namespace Pt2Dcheck
             if (range.Contains("...")) {
                 strSplit = range.Split(strSplitter, StringSplitOptions.None);
                 try {
-                    intFrom = Double.Parse(strSplit[0], nfi);
-                    intTo = Double.Parse(strSplit[1], nfi);
-                    if (intVal >= intFrom && intVal <= intTo) {
+                    doubleFrom = Double.Parse(strSplit[0], nfi);
+                    doubleTo = Double.Parse(strSplit[1], nfi);
+                    if (doubleVal >= doubleFrom && doubleVal <= doubleTo) {
                         paramOk = true;
                     }
                 }
@@ -2433,7 +2433,7 @@ namespace Pt2Dcheck
                 paramOk = true;
             }
             if (paramOk) {
-                intValue = intVal;
+                doubleValue = doubleVal;
             }
             return paramOk;
         }
