@@ -925,14 +925,7 @@ namespace Pt2DClasses
          }
          if (disposing && (ptRunControl != null))
          {
-            timer1.Enabled = false;
-            ptRunControl.ReleaseObject();
-            ptRunControl = null;
-            if (httpServer != null)
-            {
-               httpServer.Dispose();
-               httpServer = null;
-            }
+            Stop();
          }
          base.Dispose(disposing);
       }
